@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.EventSystems;
 using TMPro;
-using Stores;
 
 public class OptionsScreenView : ScreenView
 {

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Stores;
 
 /// <summary>
 /// When the content fits, turns scrolling off and centres the parent vertically by moving its

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Stores;
 
 public class ShopScreenView : ScreenView
 {
@@ -97,12 +96,12 @@ public class ShopScreenView : ScreenView
         UIController ui_controller = GameObject.Find("UIController").GetComponent<UIController>();
         CoinsProduct product = Engine.inst.playerDataManager.GetCoinsProductById("" + product_item.id);
         ui_controller.ShowLoadingPanel();
-		// The loading panel stays up until the callback. Any status other than Successful shows
+		// The loading panel stays up until the callback. Any status other than Success shows
 		// the failure dialog.
 		Engine.inst.playerDataManager.BuyCoinsProductWithId(product.id, delegate(PlayerDataManager.PurchaseStatus purchase_status_) {
 			ui_controller.HideLoadingPanel();
 
-			if (purchase_status_ != PlayerDataManager.PurchaseStatus.Successful)
+			if (purchase_status_ != PlayerDataManager.PurchaseStatus.Success)
 			{
 				string title = "Purchase Failed!";
 				string description = "No money was removed from your account.";
@@ -132,7 +131,7 @@ public class ShopScreenView : ScreenView
             // Refreshed whatever the result, so the check or price matches the latest ownership.
             UpdateRemoveAdsProductView();
 
-            if (purchase_status_ != PlayerDataManager.PurchaseStatus.Successful)
+            if (purchase_status_ != PlayerDataManager.PurchaseStatus.Success)
             {
                 string title = "Purchase Failed!";
                 string description = "No money was removed from your account.";

@@ -3,16 +3,16 @@ using UnityEngine;
 using VoxelMax;
 using PicaVoxel;
 
-public class TTTUtils
+public static class TTTUtils
 {
     //Convert bool to int
-    public static int BoolToInt(bool value)
+    public static int BoolToInt(this bool value)
     {
         return value ? 1 : 0;
     }
 
     //Convert int to bool
-    public static bool IntToBool(int value)
+    public static bool IntToBool(this int value)
     {
         return value != 0 ? true : false;
     }

@@ -1,0 +1,40 @@
+// Stand-in for the voxel plug-ins (PicaVoxel, VoxelMax): explosion calls run and are recorded;
+// nothing is drawn.
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace PicaVoxel
+{
+	public enum VoxelState : byte { Inactive, Active, Hidden }
+	public struct Voxel { public byte Value; public Color32 Color; public VoxelState State; }
+	public class Volume : MonoBehaviour
+	{
+		public int destructCount;
+		public void Destruct(float explosionForce, bool keepOriginal, int particleCount) { destructCount++; }
+	}
+	public class Batch : IDisposable
+	{
+		public readonly List<Voxel> Voxels = new List<Voxel>();
+		public readonly List<Vector3> WorldPositions = new List<Vector3>();
+		public Batch(Volume sourceVolume) { }
+		public void Add(Voxel voxel, int x, int y, int z, Vector3 worldPos) { Voxels.Add(voxel); WorldPositions.Add(worldPos); }
+		public void Dispose() { Voxels.Clear(); WorldPositions.Clear(); }
+	}
+	public class VoxelParticleSystem : MonoBehaviour
+	{
+		public static VoxelParticleSystem Instance;
+		public int spawned;
+		void Awake() { Instance = this; }
+		public void SpawnBatch(Batch batch, Func<Vector3, Vector3> velocity, float size) { spawned += batch.Voxels.Count; }
+	}
+}
+
+namespace VoxelMax
+{
+	public class VoxelElement { public Color color; public Vector3 position; }
+	public class VoxelContainer : MonoBehaviour
+	{
+		public Dictionary<Vector3, VoxelElement> voxels = new Dictionary<Vector3, VoxelElement>();
+	}
+}

@@ -1,0 +1,61 @@
+// Stand-in for Unity's WWW and WWWForm: a real HTTP request (POST with a form, or GET), awaited
+// by coroutines; texture reads the size of a PNG answer.
+using System;
+using System.Collections.Generic;
+using System.Net.Http;
+using System.Threading.Tasks;
+
+namespace UnityEngine
+{
+	public class WWWForm
+	{
+		internal readonly List<KeyValuePair<string, string>> fields = new List<KeyValuePair<string, string>>();
+		public void AddField(string name, string value) { fields.Add(new KeyValuePair<string, string>(name, value ?? "")); }
+		public void AddField(string name, int value) { AddField(name, value.ToString()); }
+	}
+
+	public class WWW : CustomYieldInstruction, IDisposable
+	{
+		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+		readonly Task task;
+		byte[] data;
+		string err;
+		public string url { get; private set; }
+
+		public WWW(string url) : this(url, null) { }
+		public WWW(string url, WWWForm form)
+		{
+			this.url = url;
+			task = Fetch(url, form);
+		}
+		async Task Fetch(string url, WWWForm form)
+		{
+			try
+			{
+				var resp = form == null ? await client.GetAsync(url) : await client.PostAsync(url, new FormUrlEncodedContent(form.fields));
+				data = await resp.Content.ReadAsByteArrayAsync();
+				if (!resp.IsSuccessStatusCode) err = (int)resp.StatusCode + " " + resp.ReasonPhrase;
+			}
+			catch (Exception e) { err = e.Message; data = new byte[0]; }
+		}
+		public bool isDone { get { return task.IsCompleted; } }
+		public override bool keepWaiting { get { return !isDone; } }
+		public string error { get { task.Wait(); return err; } }
+		public byte[] bytes { get { task.Wait(); return data; } }
+		public string text { get { task.Wait(); return System.Text.Encoding.UTF8.GetString(data ?? new byte[0]); } }
+		public Texture2D texture
+		{
+			get { var t = new Texture2D(8, 8); t.LoadImage(bytes); return t; }
+		}
+		public void Dispose() { }
+	}
+}
+
+namespace UnityEngine.SocialPlatforms
+{
+	public struct Range
+	{
+		public int from, count;
+		public Range(int fromValue, int valueCount) { from = fromValue; count = valueCount; }
+	}
+}
