@@ -1,0 +1,208 @@
+using System.Collections.Generic;
+using System.IO;
+using UnityEngine;
+using UnityEngine.Audio;
+using Xunit;
+
+[CollectionDefinition("Engine", DisableParallelization = true)]
+public class EngineCollection { }
+
+public class ViewProbe : ScreenView
+{
+	public readonly List<string> calls = new List<string>();
+	public override void OnEnterState(ScreenState s, ScreenState from) { calls.Add("enter " + s.name); }
+	public override void OnExitState(ScreenState s) { calls.Add("exit " + s.name); }
+}
+
+public class RecyclableProbe : MonoBehaviour, IRecyclable
+{
+	public int restarts, shutdowns;
+	void IRecyclable.Restart() { restarts++; }
+	void IRecyclable.Shutdown() { shutdowns++; }
+}
+
+public class LinkProbe : MonoBehaviour
+{
+	[System.Serializable] public class Entry { public GameObject target; public int value; }
+	public GameObject child;
+	public List<Entry> entries = new List<Entry>();
+	[SerializeField] private int kept;
+	private int notSerialised = 1;
+	public int Kept { get { return kept; } set { kept = value; } }
+	public int NotSerialised { get { return notSerialised; } set { notSerialised = value; } }
+}
+
+[Collection("Engine")]
+public class EngineTests
+{
+	public static void FreshHost()
+	{
+		Host.Reset();
+		Debug.echo = false;
+		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "towergame-tests", System.Guid.NewGuid().ToString("N"));
+	}
+
+	static ScreenState State(ScreenManager manager, string name, bool popup, params GameObject[] objects)
+	{
+		var go = new GameObject(name);
+		go.transform.SetParent(manager.transform);
+		var s = go.AddComponent<ScreenState>();
+		s.isPopup = popup;
+		s.gameObjects = objects;
+		return s;
+	}
+
+	[Fact]
+	public void ScreenManagerSwitchesStatesKeepingSharedObjectsAndTheBackStack()
+	{
+		FreshHost();
+		ScreenManager manager = null;
+		GameObject v1 = null, v2 = null, shared = null, pop = null;
+		Host.LoadScene(() =>
+		{
+			manager = new GameObject("UIController").AddComponent<ScreenManager>();
+			manager.gameSnapshot = new AudioMixerSnapshot(); manager.uiSnapshot = new AudioMixerSnapshot();
+			v1 = new GameObject("V1"); v1.AddComponent<ViewProbe>(); v2 = new GameObject("V2"); shared = new GameObject("Shared"); pop = new GameObject("Pop");
+			foreach (var v in new[] { v1, v2, shared, pop }) v.SetActive(false);
+			State(manager, "WelcomeScreenState", false, v1, shared);
+			State(manager, "GameState", false, v2, shared);
+			State(manager, "ShopDialogState", true, pop);
+		});
+		manager.ShowStateWithName("WelcomeScreenState");
+		Assert.True(v1.activeSelf && shared.activeSelf);
+		Assert.Same(manager.uiSnapshot, AudioMixerSnapshot.current);
+
+		manager.ShowStateWithName("GameState");
+		Assert.False(v1.activeSelf);
+		Assert.True(v2.activeSelf && shared.activeSelf);
+		Assert.Equal(new[] { "enter WelcomeScreenState", "exit WelcomeScreenState" }, v1.GetComponent<ViewProbe>().calls);
+		Assert.Same(manager.gameSnapshot, AudioMixerSnapshot.current);
+
+		manager.ShowStateWithName("ShopDialogState");
+		Assert.True(pop.activeSelf);
+		Assert.False(shared.activeSelf);
+		Assert.Equal("GameState", manager.previousStates[0].name);
+		manager.ShowPreviousState();
+		Assert.Equal("GameState", manager.currentState.name);
+		Assert.Empty(manager.previousStates);
+		manager.ShowStateWithName("NoSuchState");
+		Assert.Equal("GameState", manager.currentState.name);
+	}
+
+	[Fact]
+	public void ObjectPoolReusesRecycledInstances()
+	{
+		FreshHost();
+		var prefab = new GameObject("Coin");
+		prefab.AddComponent<Recycle>();
+		prefab.AddComponent<RecyclableProbe>();
+		Host.MakeAsset(prefab);
+
+		var a = ObjectPool.Create(prefab);
+		Assert.True(a.activeSelf);
+		Assert.Equal(1, a.GetComponent<RecyclableProbe>().restarts);
+		ObjectPool.Destroy(a);
+		ObjectPool.Destroy(a);
+		Assert.False(a.activeSelf);
+		Assert.Equal(1, a.GetComponent<RecyclableProbe>().shutdowns);
+		Assert.Equal("~ObjectPool", a.transform.parent.name);
+
+		var b = ObjectPool.Create(prefab);
+		Assert.Same(a, b);
+		Assert.Equal(2, b.GetComponent<RecyclableProbe>().restarts);
+		Assert.NotSame(a, ObjectPool.Create(prefab));
+		Assert.Equal(2, ObjectPool.GetObjectPool(prefab.GetComponent<Recycle>()).instancesCount);
+
+		ObjectPool.Clear();
+		Host.Frame();
+		Assert.Empty(ObjectPool.pools);
+		Assert.Null(GameObject.Find("~ObjectPool"));
+	}
+
+	[Fact]
+	public void InstantiateCopiesSerialisedFieldsAndRemapsReferences()
+	{
+		FreshHost();
+		var prefab = new GameObject("Prefab");
+		var child = new GameObject("Child");
+		child.transform.SetParent(prefab.transform);
+		child.SetActive(false);
+		var outside = new GameObject("Outside");
+		var probe = prefab.AddComponent<LinkProbe>();
+		probe.child = child;
+		probe.entries.Add(new LinkProbe.Entry { target = outside, value = 3 });
+		probe.Kept = 7; probe.NotSerialised = 9;
+		Host.MakeAsset(prefab);
+
+		var copy = Object.Instantiate(probe);
+		Assert.NotSame(probe, copy);
+		Assert.Equal("Prefab(Clone)", copy.name);
+		Assert.Same(copy.transform.Find("Child").gameObject, copy.child);
+		Assert.False(copy.child.activeSelf);
+		Assert.NotSame(probe.entries[0], copy.entries[0]);
+		Assert.Same(outside, copy.entries[0].target);
+		Assert.Equal(7, copy.Kept);
+		Assert.Equal(1, copy.NotSerialised);
+
+		Object.Destroy(copy.gameObject);
+		Assert.True(copy);
+		Host.Frame();
+		Assert.False(copy);
+		Assert.True(copy == null);
+	}
+
+	[Fact]
+	public void WaitingProgressTurnsEveryTenthOfASecond()
+	{
+		FreshHost();
+		WaitingProgress spinner = null;
+		Host.LoadScene(() => spinner = new GameObject("Waiting").AddComponent<WaitingProgress>());
+		Host.Run(0.35f, 0.05f);
+		Assert.Equal(240f, spinner.transform.localEulerAngles.z, 1);
+	}
+
+	static void Touch(TouchPhase phase, float x, float y)
+	{
+		var f = new Input.FrameInput();
+		f.touches.Add(new Touch { phase = phase, position = new Vector2(x, y) });
+		Input.Feed(f);
+	}
+
+	[Fact]
+	public void SwipeManagerTurnsTouchesIntoSwipes()
+	{
+		FreshHost();
+		Host.LoadScene(() => new GameObject("Swipes").AddComponent<SwipeManager>());
+		Touch(TouchPhase.Began, 100, 100); Touch(TouchPhase.Ended, 100, 200);
+		Host.Frame(); Host.Frame();
+		Assert.Equal(Swipe.Up, SwipeManager.SwipeDirection);
+		Host.Frame();
+		Assert.Equal(Swipe.None, SwipeManager.SwipeDirection);
+
+		Touch(TouchPhase.Began, 100, 100); Touch(TouchPhase.Ended, 100, 108);   // up needs 8.75
+		Host.Frame(); Host.Frame();
+		Assert.Equal(Swipe.None, SwipeManager.SwipeDirection);
+		Touch(TouchPhase.Began, 100, 100); Touch(TouchPhase.Ended, 94, 101);
+		Host.Frame(); Host.Frame();
+		Assert.Equal(Swipe.Left, SwipeManager.SwipeDirection);
+		Host.Frame();
+		Touch(TouchPhase.Began, 100, 100); Touch(TouchPhase.Ended, 100, 96);     // too short
+		Host.Frame(); Host.Frame();
+		Assert.Equal(Swipe.None, SwipeManager.SwipeDirection);
+	}
+
+	[Fact]
+	public void HitControllerWindowCountsFromTheLatestHit()
+	{
+		FreshHost();
+		HitController hit = null;
+		Host.LoadScene(() => hit = new GameObject("Player").AddComponent<HitController>());
+		hit.Activate();
+		Host.Run(0.1f);
+		hit.Activate();
+		Host.Run(0.15f);
+		Assert.True(hit.hitActive);
+		Host.Run(0.1f);
+		Assert.False(hit.hitActive);
+	}
+}
