@@ -20,6 +20,7 @@ public class GameController : MonoBehaviour {
 	[HideInInspector]
 	public Texture2D screenshot;
     public bool showDebugOutput;
+	public string serverUrl = "https://api.example/api/ttt/v0.1/index.php";
 	[HideInInspector]
 	public Rect screenshotPlayerRect;
 	public UnityEvent onAuthorizationComplete = new UnityEvent();
@@ -266,7 +267,7 @@ public class GameController : MonoBehaviour {
 		form.AddField("fb_token", aToken.TokenString);
 		form.AddField("name", _playerName);
 
-		WWW request = new WWW("https://api.example/api/ttt/v0.1/index.php", form);
+		WWW request = new WWW(serverUrl, form);
 		yield return request;
 
         Dictionary<string, object> response = null;
@@ -540,7 +541,7 @@ public class GameController : MonoBehaviour {
         form.AddField("score", _playerDataManger.highscore);
         form.AddField("top_floor", _playerDataManger.topFloor);
 
-        WWW request = new WWW("https://api.example/api/ttt/v0.1/index.php", form);
+        WWW request = new WWW(serverUrl, form);
         yield return request;
 
         Dictionary<string, object> response = null;
@@ -582,7 +583,7 @@ public class GameController : MonoBehaviour {
             form.AddField("token", _playerDataManger.playerInfo.token);
         }
 
-        WWW request = new WWW("https://api.example/api/ttt/v0.1/index.php", form);
+        WWW request = new WWW(serverUrl, form);
         yield return request;
 
         Dictionary<string, object> response = null;

@@ -50,7 +50,7 @@ namespace UnityEngine
 		{
 			sceneLoadPending = false;
 			foreach (var go in objects.ToArray())
-				if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad && !IsAsset(go)) DestroyNow(go);
+				if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
 			assets.RemoveWhere(a => !a.keepOnLoad);
 			int first = objects.Count;
 			loading++;
@@ -63,7 +63,8 @@ namespace UnityEngine
 		/// Forgets everything an app restart would (objects, timers, time, input, loaded prefs).
 		public static void Reset()
 		{
-			objects.Clear(); assets.Clear(); invokes.Clear(); routines.Clear(); pendingDestroy.Clear(); Errors.Clear();
+			foreach (var go in objects) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
+			objects.Clear(); Physics.Reset(); Debug.lines.Clear(); assets.Clear(); invokes.Clear(); routines.Clear(); pendingDestroy.Clear(); Errors.Clear();
 			composeScene = null; sceneLoadPending = false; fixedAccumulator = 0; loading = 0;
 			Time.Reset(); Input.Reset(); PlayerPrefs.Reload(); LeanTween.reset();
 		}

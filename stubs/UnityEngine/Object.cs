@@ -49,6 +49,10 @@ namespace UnityEngine
 			var go = o as GameObject ?? (o as Component)?.gameObject;
 			if (go) go.transform.root.gameObject.keepOnLoad = true;
 		}
+		public static T[] FindObjectsOfType<T>() where T : Object
+		{
+			return Host.AllObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<T>()).ToArray();
+		}
 		public static T FindObjectOfType<T>() where T : Object
 		{
 			foreach (var go in Host.AllObjects()) if (go.activeInHierarchy) { var c = go.GetComponent<T>(); if (c) return c; }
@@ -373,14 +377,24 @@ namespace UnityEngine
 				bool stub = bt.Assembly == typeof(Object).Assembly;
 				foreach (var fi in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (fi.IsInitOnly || fi.IsNotSerialized || typeof(Delegate).IsAssignableFrom(fi.FieldType)) continue;
-					if (stub ? fi.GetCustomAttribute<HostStateAttribute>() != null
+					if (fi.IsInitOnly || fi.IsNotSerialized || !Serialisable(fi.FieldType)) continue;
+					if (stub ? fi.GetCustomAttribute<HostStateAttribute>() == null
 						: !(fi.IsPublic || fi.GetCustomAttribute<SerializeField>() != null)) continue;
 					if (bt == typeof(Component) || bt == typeof(MonoBehaviour) || bt == typeof(Transform) || bt == typeof(Behaviour)) continue;
 					list.Add(fi);
 				}
 			}
 			return fieldCache[t] = list.ToArray();
+		}
+
+		/// The field types Unity serialises: no dictionaries, delegates, DateTime or plain classes.
+		static bool Serialisable(Type t)
+		{
+			if (t.IsPrimitive || t.IsEnum || t == typeof(string) || typeof(Object).IsAssignableFrom(t) || typeof(Events.UnityEventBase).IsAssignableFrom(t)) return true;
+			if (t.IsArray) return t.GetArrayRank() == 1 && Serialisable(t.GetElementType());
+			if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) return Serialisable(t.GetGenericArguments()[0]);
+			if (t.Namespace != null && t.Namespace.StartsWith("System")) return false;
+			return !t.IsAbstract && !t.IsInterface && !typeof(Delegate).IsAssignableFrom(t) && (t.IsSerializable || (t.IsValueType && t.Assembly == typeof(Object).Assembly));
 		}
 
 		internal static void CopyFields(object src, object dst, Dictionary<object, object> map)
@@ -419,7 +433,7 @@ namespace UnityEngine
 				var n = Activator.CreateInstance(t);
 				for (var bt = t; bt != null && bt != typeof(object); bt = bt.BaseType)
 					foreach (var fi in bt.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-						if (!fi.IsNotSerialized && (fi.IsPublic || fi.GetCustomAttribute<SerializeField>() != null))
+						if (!fi.IsNotSerialized && !fi.IsInitOnly && Serialisable(fi.FieldType) && (fi.IsPublic || fi.GetCustomAttribute<SerializeField>() != null))
 							fi.SetValue(n, CopyValue(fi.GetValue(v), fi.FieldType, map));
 				return n;
 			}

@@ -1,5 +1,5 @@
 // Stand-in for Unity's WWW and WWWForm: a real HTTP request (POST with a form, or GET), awaited
-// by coroutines; texture reads the size of a PNG answer.
+// by coroutines (the frame waits for the answer); texture reads the size of a PNG answer.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -39,7 +39,9 @@ namespace UnityEngine
 			catch (Exception e) { err = e.Message; data = new byte[0]; }
 		}
 		public bool isDone { get { return task.IsCompleted; } }
-		public override bool keepWaiting { get { return !isDone; } }
+		/// A coroutine waiting on the request resumes once it has its answer (the host's frames
+		/// are faster than real time, so the frame waits for the local answer).
+		public override bool keepWaiting { get { task.Wait(); return false; } }
 		public string error { get { task.Wait(); return err; } }
 		public byte[] bytes { get { task.Wait(); return data; } }
 		public string text { get { task.Wait(); return System.Text.Encoding.UTF8.GetString(data ?? new byte[0]); } }
