@@ -26,15 +26,17 @@ public static class Commands
 	}
 
 	/// A tap at the screen's centre; a full-screen button that is showing takes it as a click.
+	/// RunQueued plays the queued input and one frame more.
 	public static void Tap()
 	{
 		var centre = new Vector2(Screen.width / 2f, Screen.height / 2f);
 		var button = GameScene.tapButtons.FirstOrDefault(b => b && b.isActiveAndEnabled && b.IsInteractable());
 		Input.Feed(Touch(TouchPhase.Began, centre, button != null));
 		Input.Feed(Touch(TouchPhase.Ended, centre, button != null));
-		Host.Frame(FrameTime);
-		if (button != null) button.OnPointerClick(new PointerEventData(EventSystem.current) { position = centre, pressPosition = centre });
 		RunQueued();
+		// the click comes with the release, after that frame's input was read
+		if (button != null) button.OnPointerClick(new PointerEventData(EventSystem.current) { position = centre, pressPosition = centre });
+		Host.Frame(FrameTime);
 	}
 
 	public static void Swipe(string direction)

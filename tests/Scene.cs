@@ -24,6 +24,7 @@ public static class Scene
 		SetStatic(typeof(ObstacleSpawner), "sharedBarrelsFrequency", new TimeFrequency(1f));
 		foreach (var f in new[] { "_tapToGoShown", "_jumpOverShown", "_swipeToKillShown", "_watchOutChaserShown" }) SetStatic(typeof(TutorialController), f, false);
 		ObjectPool.allowCreateNecessaryInstances = false;
+		Random.InitState(7);
 		Facebook.Unity.FB.Reset();
 		UnityEngine.Advertisements.Advertisement.nextResult = UnityEngine.Advertisements.ShowResult.Finished;
 		AudioListener.volume = 1;
