@@ -67,12 +67,19 @@ namespace Facebook.Unity
 			var had = AccessToken.CurrentAccessToken?.Permissions ?? Enumerable.Empty<string>();
 			var result = new Result();
 			if (granted.Count == 0 && AccessToken.CurrentAccessToken == null) result.Error = "User cancelled login";
-			else AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + userId, UserId = userId, Permissions = had.Union(granted).ToList() };
+			else
+			{
+				AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + userId, UserId = userId, Permissions = had.Union(granted).ToList() };
+				lock (issuedTokens) issuedTokens[AccessToken.CurrentAccessToken.TokenString] = userId;
+			}
 			result.AccessToken = AccessToken.CurrentAccessToken;
 			onHide?.Invoke(true);
 			callback?.Invoke(result);
 		}
 		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+		static readonly Dictionary<string, string> issuedTokens = new Dictionary<string, string>();
+		/// The user a token was issued to (what the game's server asks the sign-in service); null if none.
+		public static string UserOfToken(string token) { lock (issuedTokens) return token != null && issuedTokens.TryGetValue(token, out var id) ? id : null; }
 		/// Resets the local user (what a fresh install would have).
 		public static void Reset() { LogOut(); IsInitialized = false; score = null; refusedPermissions.Clear(); }
 

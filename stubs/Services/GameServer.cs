@@ -13,7 +13,7 @@ using System.Threading;
 
 public class GameServer : IDisposable
 {
-	class Player { public string id, name, token, fbToken; public int score, topFloor; }
+	class Player { public string id, name, token; public int score, topFloor; }
 
 	readonly HttpListener listener = new HttpListener();
 	readonly List<Player> players = new List<Player>();
@@ -112,13 +112,16 @@ public class GameServer : IDisposable
 		return players.FirstOrDefault(p => p.id == id && p.token == token);
 	}
 
+	/// The player's id is the sign-in user's id, which the token is checked against.
 	object Auth(Dictionary<string, string> form)
 	{
 		string fbToken, name;
-		if (!form.TryGetValue("fb_token", out fbToken) || string.IsNullOrEmpty(fbToken)) return Result("AuthWithFacebookToken", null, "error_invalid_fb_token");
+		form.TryGetValue("fb_token", out fbToken);
+		string userId = Facebook.Unity.FB.UserOfToken(fbToken);
+		if (userId == null) return Result("AuthWithFacebookToken", null, "error_invalid_fb_token");
 		form.TryGetValue("name", out name);
-		var p = players.FirstOrDefault(x => x.fbToken == fbToken);
-		if (p == null) players.Add(p = new Player { id = (players.Count + 1).ToString(), fbToken = fbToken });
+		var p = players.FirstOrDefault(x => x.id == userId);
+		if (p == null) players.Add(p = new Player { id = userId });
 		p.name = name;
 		p.token = Guid.NewGuid().ToString("N");
 		return Result("AuthWithFacebookToken", Record(p));
