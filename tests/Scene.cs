@@ -16,6 +16,8 @@ public static class Scene
 		string data = Application.persistentDataPath;
 		EngineTests.FreshHost();
 		if (keepData) Application.persistentDataPath = data;
+		SpriteResolver.scaleFactor = 1;
+		Screen.SetResolution(720, 1280, true);
 		before?.Invoke();
 		SetStatic(typeof(ThemeManager), "_CurrentThemeIndex", -1);
 		SetStatic(typeof(ThemeManager), "_RotationValue", 0);
