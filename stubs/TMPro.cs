@@ -9,7 +9,7 @@ namespace TMPro
 	{
 		[HostState] public string m_text = "";
 		public string text { get { return m_text; } set { m_text = value ?? ""; } }
-		[HostState] public float fontSize = 36, fontSizeMax = 72, fontSizeMin = 18;
+		[HostState] public float fontSize = 36, fontSizeMax = 72;
 		[HostState] public bool enableAutoSizing;
 		[HostState] public Material fontSharedMaterial;
 		public float alpha { get { return color.a; } set { var c = color; c.a = value; color = c; } }

@@ -40,7 +40,6 @@ namespace UnityEngine.Purchasing
 	{
 		internal readonly List<Product> all = new List<Product>();
 		public Product WithID(string id) { return all.FirstOrDefault(p => p.definition.id == id); }
-		public Product[] allProducts { get { return all.ToArray(); } }
 	}
 	public class PurchaseEventArgs { public Product purchasedProduct; }
 

@@ -7,7 +7,7 @@ using UnityEngine;
 namespace PicaVoxel
 {
 	public enum VoxelState : byte { Inactive, Active, Hidden }
-	public struct Voxel { public byte Value; public Color32 Color; public VoxelState State; }
+	public struct Voxel { public byte Value; public Color Color; public VoxelState State; }
 	public class Volume : MonoBehaviour
 	{
 		public int destructCount;

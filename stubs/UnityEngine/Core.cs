@@ -15,8 +15,6 @@ namespace UnityEngine
 		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1;
-		public static float realtimeSinceStartup { get { return unscaledTime; } }
-		public static float timeSinceLevelLoad { get { return time; } }
 		public static int frameCount { get; private set; }
 		internal static void Advance(float dt)
 		{
@@ -30,12 +28,9 @@ namespace UnityEngine
 	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
 	public struct Touch
 	{
-		public int fingerId;
 		public Vector2 position, deltaPosition;
 		public TouchPhase phase;
-		public int tapCount;
 	}
-	public enum KeyCode { None, Space, Escape, Return, LeftArrow, RightArrow, UpArrow, DownArrow, Mouse0 }
 
 	/// Input as the host feeds it: one queued state per frame (touches, mouse, buttons, axes).
 	public static class Input
@@ -71,20 +66,16 @@ namespace UnityEngine
 		public static Vector3 mousePosition { get { return current.mousePosition; } }
 		public static bool GetMouseButtonDown(int b) { return b == 0 && current.mouseDown; }
 		public static bool GetMouseButtonUp(int b) { return b == 0 && current.mouseUp; }
-		public static bool GetMouseButton(int b) { return b == 0 && (current.mouseHeld || current.mouseDown); }
 		public static bool GetButtonDown(string n) { return current.buttonsDown.Contains(n); }
 		public static bool GetButtonUp(string n) { return current.buttonsUp.Contains(n); }
 		public static bool GetButton(string n) { return current.buttonsHeld.Contains(n) || current.buttonsDown.Contains(n); }
 		public static float GetAxis(string n) { return current.axes.TryGetValue(n, out var v) ? v : 0; }
-		public static float GetAxisRaw(string n) { return GetAxis(n); }
-		public static bool GetKeyDown(KeyCode k) { return false; }
 	}
 
 	public static class Screen
 	{
 		public static int width { get; private set; } = 720;
 		public static int height { get; private set; } = 1280;
-		public static float dpi { get { return 320; } }
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
@@ -98,8 +89,6 @@ namespace UnityEngine
 		public static string productName { get; set; } = "Tower";
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isShowingSplashScreen { get; set; }
-		public static bool isEditor { get { return false; } }
-		public static bool isMobilePlatform { get { return true; } }
 		public static int targetFrameRate { get; set; }
 		static string dataPath;
 		/// A setting: where PlayerPrefs and written files go (tests point it at a temp folder).
@@ -149,7 +138,6 @@ namespace UnityEngine
 		public static string GetString(string k, string d = "") { return Values.TryGetValue(k, out var v) && v[0] == 's' ? v.Substring(1) : d; }
 		public static bool HasKey(string k) { return Values.ContainsKey(k); }
 		public static void DeleteKey(string k) { if (Values.Remove(k)) Save(); }
-		public static void DeleteAll() { Values.Clear(); Save(); }
 	}
 
 	public static class Debug
@@ -160,11 +148,8 @@ namespace UnityEngine
 		static void Write(string s) { lines.Add(s); if (echo) Console.WriteLine(s); }
 		public static void Log(object m) { Write(m?.ToString() ?? "Null"); }
 		public static void Log(object m, Object context) { Log(m); }
-		public static void LogWarning(object m) { Write("Warning: " + m); }
 		public static void LogError(object m) { Host.Errors.Add(m?.ToString()); Write("Error: " + m); }
 		public static void LogException(Exception e) { Host.Errors.Add(e.ToString()); Write("Exception: " + e); }
-		public static void DrawLine(Vector3 a, Vector3 b, Color c) { }
-		public static void DrawRay(Vector3 a, Vector3 d, Color c) { }
 	}
 
 	public class UnityException : Exception { public UnityException(string message) : base(message) { } }

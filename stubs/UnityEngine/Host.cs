@@ -195,7 +195,6 @@ namespace UnityEngine
 				var y = top.Current;
 				if (y is IEnumerator nested) { r.stack.Push(nested); continue; }
 				if (y is WaitForSeconds w) { float at = Time.time + w.seconds; r.wait = () => Time.time >= at; }
-				else if (y is WaitForSecondsRealtime wr) { float at = Time.realtimeSinceStartup + wr.seconds; r.wait = () => Time.realtimeSinceStartup >= at; }
 				else if (y is CustomYieldInstruction cy) r.wait = () => !cy.keepWaiting;
 				else if (y is Coroutine co) r.wait = () => co.done;
 				else { int frame = Time.frameCount; r.wait = () => Time.frameCount > frame; }
@@ -260,9 +259,6 @@ namespace UnityEngine
 	public sealed class Coroutine { internal bool done; }
 	public class YieldInstruction { }
 	public class WaitForSeconds : YieldInstruction { internal float seconds; public WaitForSeconds(float s) { seconds = s; } }
-	public class WaitForSecondsRealtime : YieldInstruction { internal float seconds; public WaitForSecondsRealtime(float s) { seconds = s; } }
-	public class WaitForEndOfFrame : YieldInstruction { }
-	public class WaitForFixedUpdate : YieldInstruction { }
 	public abstract class CustomYieldInstruction
 	{
 		public abstract bool keepWaiting { get; }

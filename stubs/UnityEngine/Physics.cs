@@ -19,13 +19,12 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		[HostState] public Vector3 velocity, angularVelocity;
-		[HostState] public bool isKinematic, useGravity = true, detectCollisions = true;
-		[HostState] public float mass = 1, drag, angularDrag = 0.05f;
+		[HostState] public bool isKinematic, useGravity = true;
+		[HostState] public float mass = 1;
 		[HostState] public RigidbodyConstraints constraints;
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 p) { transform.position = p; }
-		public void MoveRotation(Quaternion r) { transform.rotation = r; }
 		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
 		{
 			if (isKinematic) return;
@@ -37,8 +36,6 @@ namespace UnityEngine
 				default: velocity += f / mass * Time.fixedDeltaTime; break;
 			}
 		}
-		public void Sleep() { velocity = Vector3.zero; }
-		public void WakeUp() { }
 	}
 
 	public class Collider : Component
@@ -81,14 +78,6 @@ namespace UnityEngine
 		protected override Vector3 LocalCenter { get { return center; } }
 		protected override Vector3 LocalSize { get { return Vector3.one * radius * 2; } }
 	}
-	public class CapsuleCollider : Collider
-	{
-		[HostState] public Vector3 center;
-		[HostState] public float radius = 0.5f, height = 2;
-		protected override Vector3 LocalCenter { get { return center; } }
-		protected override Vector3 LocalSize { get { return new Vector3(radius * 2, height, radius * 2); } }
-	}
-	public class MeshCollider : BoxCollider { }
 
 	public struct ContactPoint
 	{
@@ -123,7 +112,6 @@ namespace UnityEngine
 		{
 			if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); } else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
 		}
-		public static bool GetIgnoreLayerCollision(int a, int b) { return ignored.Contains((a, b)); }
 
 		static List<Collider> LiveColliders()
 		{
@@ -164,7 +152,6 @@ namespace UnityEngine
 			var ba = a.attachedRigidbody; var bb = b.attachedRigidbody;
 			if (ba == null && bb == null) return false;
 			if (ba != null && ba == bb) return false;
-			if ((ba != null && !ba.detectCollisions) || (bb != null && !bb.detectCollisions)) return false;
 			return !ignored.Contains((a.gameObject.layer, b.gameObject.layer));
 		}
 		static bool Solid(Collider a, Collider b)
@@ -183,7 +170,6 @@ namespace UnityEngine
 			{
 				if (body.isKinematic || body.destroyed) continue;
 				if (body.useGravity) body.velocity += gravity * dt;
-				if (body.drag > 0) body.velocity *= Math.Max(0, 1 - body.drag * dt);
 				var fc = body.constraints;
 				var v = body.velocity;
 				if ((fc & RigidbodyConstraints.FreezePositionX) != 0) v.x = 0;
@@ -275,7 +261,6 @@ namespace UnityEngine
 
 	// 2D physics exists for ObjectOnFloor only.
 	public class Collider2D : Behaviour { }
-	public class Rigidbody2D : Component { public Vector2 velocity; public bool isKinematic; }
 	public class Collision2D { public Collider2D collider; public GameObject gameObject { get { return collider.gameObject; } } public Transform transform { get { return collider.transform; } } }
 	public static class Physics2D
 	{

@@ -33,10 +33,8 @@ namespace UnityEngine
 		public Color GetColor(int id) { return props.TryGetValue(id, out var v) ? (Color)v : Color.clear; }
 		public void SetVector(string n, Vector4 v) { props[Shader.PropertyToID(n)] = v; }
 		public void SetVector(int id, Vector4 v) { props[id] = v; }
-		public void SetTexture(string n, Texture t) { props[Shader.PropertyToID(n)] = t; }
 		public void EnableKeyword(string k) { keywords.Add(k); }
 		public void DisableKeyword(string k) { keywords.Remove(k); }
-		public bool IsKeywordEnabled(string k) { return keywords.Contains(k); }
 	}
 
 	public class Renderer : Component
@@ -50,25 +48,14 @@ namespace UnityEngine
 			set { instance = value; }
 		}
 		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
-		public bool isVisible { get { return true; } }
 	}
 	public class MeshRenderer : Renderer { }
-	public class SkinnedMeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer
 	{
 		[HostState] public Sprite sprite;
 		[HostState] public Color color = Color.white;
 	}
-	public class Mesh : Object
-	{
-		public Vector3[] vertices = new Vector3[0];
-		public Bounds bounds;
-	}
-	public class MeshFilter : Component
-	{
-		[HostState] public Mesh sharedMesh = new Mesh();
-		public Mesh mesh { get { return sharedMesh; } set { sharedMesh = value; } }
-	}
+	public class MeshFilter : Component { }
 
 	public enum TextureFormat { RGB24, ARGB32, RGBA32 }
 	public enum RenderTextureFormat { ARGB32, Default }
@@ -83,7 +70,6 @@ namespace UnityEngine
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap) : this(width, height) { }
 		public void ReadPixels(Rect source, int destX, int destY) { }
 		public void Apply() { }
-		public void SetPixel(int x, int y, Color c) { }
 		/// A real PNG of the texture's size; the pixels are blank (nothing is rendered).
 		public byte[] EncodeToPNG()
 		{
@@ -144,9 +130,6 @@ namespace UnityEngine
 	{
 		[HostState] public bool orthographic = true;
 		[HostState] public float orthographicSize = 5;
-		[HostState] public float fieldOfView = 60;
-		[HostState] public Color backgroundColor;
-		[HostState] public int cullingMask = -1;
 		public RenderTexture targetTexture;
 		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main
@@ -157,8 +140,6 @@ namespace UnityEngine
 				return go ? go.GetComponent<Camera>() : null;
 			}
 		}
-		public int pixelWidth { get { return Screen.width; } }
-		public int pixelHeight { get { return Screen.height; } }
 		public void Render() { }
 		/// Orthographic projection: the camera's view is 2*orthographicSize high, centred on it.
 		public Vector3 WorldToScreenPoint(Vector3 p)
@@ -174,25 +155,19 @@ namespace UnityEngine
 			return transform.position + transform.rotation * l;
 		}
 		public Ray ScreenPointToRay(Vector3 s) { return new Ray(ScreenToWorldPoint(new Vector3(s.x, s.y, 0)), transform.forward); }
-		public Vector3 WorldToViewportPoint(Vector3 p) { var s = WorldToScreenPoint(p); return new Vector3(s.x / Screen.width, s.y / Screen.height, s.z); }
 	}
 
-	public class Light : Behaviour { [HostState] public Color color; [HostState] public float intensity = 1; }
-
 	public class AudioClip : Object { public float length = 1; }
-	public class AudioListener : Behaviour { public static float volume = 1; public static bool pause; }
+	public class AudioListener : Behaviour { public static float volume = 1; }
 	public class AudioSource : Behaviour
 	{
 		[HostState] public AudioClip clip;
-		[HostState] public float volume = 1, pitch = 1;
-		[HostState] public bool loop, playOnAwake, mute;
 		[HostState] public Audio.AudioMixerGroup outputAudioMixerGroup;
 		public bool isPlaying { get; private set; }
 		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 		public int playCount { get; private set; }
 		public void Play() { isPlaying = true; playCount++; }
 		public void Stop() { isPlaying = false; }
-		public void Pause() { isPlaying = false; }
 		public void PlayOneShot(AudioClip c) { oneShots.Add(c); playCount++; }
 		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
 	}
@@ -200,13 +175,11 @@ namespace UnityEngine
 	public class ParticleSystem : Component
 	{
 		public bool isPlaying { get; private set; }
-		public bool isStopped { get { return !isPlaying; } }
 		public void Play() { isPlaying = true; }
 		public void Play(bool withChildren) { isPlaying = true; }
 		public void Stop() { isPlaying = false; }
 		public void Stop(bool withChildren) { isPlaying = false; }
 		public void Clear() { }
-		public void Emit(int count) { }
 	}
 }
 

@@ -17,7 +17,6 @@ namespace UnityEngine.Events
 	public abstract class UnityEventBase
 	{
 		protected readonly List<Delegate> listeners = new List<Delegate>();
-		public int GetListenerCount() { return listeners.Count; }
 		public void RemoveAllListeners() { listeners.Clear(); }
 		internal object CloneFor(Dictionary<object, object> map)
 		{
@@ -61,7 +60,6 @@ namespace UnityEngine.EventSystems
 	public class PointerEventData : BaseEventData
 	{
 		public Vector2 position, pressPosition, delta;
-		public int clickCount = 1;
 		public PointerEventData(EventSystem es) { }
 	}
 	public interface IEventSystemHandler { }
@@ -87,21 +85,13 @@ namespace UnityEngine.UI
 	{
 		[HostState] public Color m_Color = Color.white;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		[HostState] public bool raycastTarget = true;
 		[HostState] public Material material;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
-		public void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { var c = color; c.a = alpha; color = c; }
-		public virtual void SetAllDirty() { }
 	}
 	public class MaskableGraphic : Graphic { }
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple, Sliced, Tiled, Filled }
-		[HostState] public Sprite sprite, overrideSprite;
-		[HostState] public float fillAmount = 1;
-		[HostState] public Type type;
-		[HostState] public bool preserveAspect;
-		public void SetNativeSize() { }
+		[HostState] public Sprite sprite;
 	}
 	public class RawImage : MaskableGraphic
 	{
@@ -147,10 +137,7 @@ namespace UnityEngine.UI
 	public class ScrollRect : UIBehaviour
 	{
 		[HostState] public RectTransform content;
-		[HostState] public Scrollbar verticalScrollbar, horizontalScrollbar;
-		[HostState] public bool horizontal, vertical = true;
-		[HostState] public float verticalNormalizedPosition = 1, horizontalNormalizedPosition;
-		[HostState] public RectTransform viewport;
+		[HostState] public Scrollbar verticalScrollbar;
+		[HostState] public float verticalNormalizedPosition = 1;
 	}
-	public class LayoutElement : UIBehaviour { [HostState] public float preferredHeight, preferredWidth; }
 }

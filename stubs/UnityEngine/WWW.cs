@@ -38,7 +38,6 @@ namespace UnityEngine
 			}
 			catch (Exception e) { err = e.Message; data = new byte[0]; }
 		}
-		public bool isDone { get { return task.IsCompleted; } }
 		/// A coroutine waiting on the request resumes once it has its answer (the host's frames
 		/// are faster than real time, so the frame waits for the local answer).
 		public override bool keepWaiting { get { task.Wait(); return false; } }

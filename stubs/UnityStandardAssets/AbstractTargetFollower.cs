@@ -9,7 +9,6 @@ namespace UnityStandardAssets.Cameras
 		[SerializeField] protected Transform m_Target;
 		[SerializeField] protected UpdateType m_UpdateType = UpdateType.LateUpdate;
 		public Transform Target { get { return m_Target; } }
-		public virtual void SetTarget(Transform target) { m_Target = target; }
 		protected abstract void FollowTarget(float deltaTime);
 		void FixedUpdate() { if (m_UpdateType == UpdateType.FixedUpdate) FollowTarget(Time.deltaTime); }
 		void LateUpdate() { if (m_UpdateType == UpdateType.LateUpdate) FollowTarget(Time.deltaTime); }
