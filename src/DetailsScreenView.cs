@@ -654,6 +654,8 @@ public class DetailsScreenView : ScreenView, Prinovio.ITableViewDataSource
 
         string playerId = (Engine.inst.gameController.IsLoggedWithFacebook ? Engine.inst.playerDataManager.playerInfo.id : null);
         item.UpdateView(row, data, data.id == playerId);
+        if (data.id != null)
+            (tableView == friendsLeaderboardTableView ? _friendsLeaderboardItemsDictionary : _globalLeaderboardItemsDictionary)[data.id] = item;
 
         return item;
     }

@@ -45,6 +45,9 @@ public class ConnectedTests
 		Assert.Equal("1", me.rankLabel.text);
 		Assert.Equal(me.activeItemColor, me.background.color);
 		Assert.Equal(128, me.avatarImage.texture.width);
+		var later = new Texture2D(64, 64);
+		Engine.inst.gameController.onAvatarLoaded.Invoke(FB.userId, later);
+		Assert.Same(later, me.avatarImage.texture);
 
 		Scene.Click("GlobalTab");
 		var rows = Rows("GlobalTable");
