@@ -31,11 +31,6 @@ public static class Program
 						else Console.WriteLine("wait needs seconds");
 						break;
 					case "tap": Commands.Tap(); break;
-					case "dbg":
-						var pc = GameObject.Find("Tower").GetComponent<Tower>().player;
-						System.Func<string, object> F = n => typeof(PlayerControl).GetField(n, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(pc);
-						Console.WriteLine("pos=" + pc.transform.position + " floor=" + pc.currentFloor.index + " idx=" + F("_currentIndex") + " act=" + F("_currentAction") + " stairs=" + F("_onStairs") + " ground=" + F("_onGround") + " cal=" + pc.calamityOffset + " v=" + pc.GetComponent<Rigidbody>()?.velocity + " kin=" + pc.GetComponent<Rigidbody>()?.isKinematic + " ts=" + Time.timeScale);
-						break;
 					case "swipe": Commands.Swipe(arg); break;
 					case "click": if (!Commands.Click(arg)) Console.WriteLine("no active button " + arg); break;
 					case "key": Commands.Key(arg); break;
