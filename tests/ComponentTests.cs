@@ -79,7 +79,7 @@ public class ComponentTests
 	[Fact]
 	public void ComponentsWithoutAPlaceInTheSceneWork()
 	{
-		EngineTests.FreshHost();
+		Scene.FreshHost();
 		GameScene.ProjectSettings();
 		ObjectOnFloor walker = null;
 		FlyingBlock flying = null;

@@ -35,13 +35,6 @@ public class LinkProbe : MonoBehaviour
 [Collection("Engine")]
 public class EngineTests
 {
-	public static void FreshHost()
-	{
-		Host.Reset();
-		Debug.echo = false;
-		Application.persistentDataPath = Path.Combine(Path.GetTempPath(), "towergame-tests", System.Guid.NewGuid().ToString("N"));
-	}
-
 	static ScreenState State(ScreenManager manager, string name, bool popup, params GameObject[] objects)
 	{
 		var go = new GameObject(name);
@@ -55,7 +48,7 @@ public class EngineTests
 	[Fact]
 	public void ScreenManagerSwitchesStatesKeepingSharedObjectsAndTheBackStack()
 	{
-		FreshHost();
+		Scene.FreshHost();
 		ScreenManager manager = null;
 		GameObject v1 = null, v2 = null, shared = null, pop = null;
 		Host.LoadScene(() =>
@@ -92,7 +85,7 @@ public class EngineTests
 	[Fact]
 	public void ObjectPoolReusesRecycledInstances()
 	{
-		FreshHost();
+		Scene.FreshHost();
 		var prefab = new GameObject("Coin");
 		prefab.AddComponent<Recycle>();
 		prefab.AddComponent<RecyclableProbe>();
@@ -122,7 +115,7 @@ public class EngineTests
 	[Fact]
 	public void InstantiateCopiesSerialisedFieldsAndRemapsReferences()
 	{
-		FreshHost();
+		Scene.FreshHost();
 		var prefab = new GameObject("Prefab");
 		var child = new GameObject("Child");
 		child.transform.SetParent(prefab.transform);
@@ -154,7 +147,7 @@ public class EngineTests
 	[Fact]
 	public void WaitingProgressTurnsEveryTenthOfASecond()
 	{
-		FreshHost();
+		Scene.FreshHost();
 		WaitingProgress spinner = null;
 		Host.LoadScene(() => spinner = new GameObject("Waiting").AddComponent<WaitingProgress>());
 		Host.Run(0.35f, 0.05f);
@@ -171,7 +164,7 @@ public class EngineTests
 	[Fact]
 	public void SwipeManagerTurnsTouchesIntoSwipes()
 	{
-		FreshHost();
+		Scene.FreshHost();
 		Host.LoadScene(() => new GameObject("Swipes").AddComponent<SwipeManager>());
 		Touch(TouchPhase.Began, 100, 100); Touch(TouchPhase.Ended, 100, 200);
 		Host.Frame(); Host.Frame();
@@ -194,7 +187,7 @@ public class EngineTests
 	[Fact]
 	public void HitControllerWindowCountsFromTheLatestHit()
 	{
-		FreshHost();
+		Scene.FreshHost();
 		HitController hit = null;
 		Host.LoadScene(() => hit = new GameObject("Player").AddComponent<HitController>());
 		hit.Activate();

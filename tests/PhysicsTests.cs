@@ -26,7 +26,7 @@ public class PhysicsTests
 	[Fact]
 	public void FallingObjectDropsThroughItsFloorLandsOnTheNextAndRearms()
 	{
-		EngineTests.FreshHost();
+		Scene.FreshHost();
 		GameScene.ProjectSettings();
 		FallingObject barrel = null;
 		Random.InitState(3);
@@ -47,7 +47,7 @@ public class PhysicsTests
 	[Fact]
 	public void AnObstacleKillerExplodesWhatFallsOnIt()
 	{
-		EngineTests.FreshHost();
+		Scene.FreshHost();
 		GameScene.ProjectSettings();
 		FallingObject barrel = null;
 		Host.LoadScene(() =>
@@ -64,7 +64,7 @@ public class PhysicsTests
 	[Fact]
 	public void MovedObstacleRollsAlongTheFloorAndTurnsAtTheEdge()
 	{
-		EngineTests.FreshHost();
+		Scene.FreshHost();
 		GameScene.ProjectSettings();
 		MovedObstacle chaser = null;
 		Host.LoadScene(() =>

@@ -10,11 +10,19 @@ public static class Scene
 {
 	static GameServer server;
 
+	/// An empty engine with PlayerPrefs in a new temporary folder.
+	public static void FreshHost()
+	{
+		Host.Reset();
+		Debug.echo = false;
+		Application.persistentDataPath = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "towergame-tests", System.Guid.NewGuid().ToString("N"));
+	}
+
 	/// keepData: an app restart on the same device (PlayerPrefs stay); otherwise a fresh install.
 	public static void Start(bool keepData = false, System.Action before = null)
 	{
 		string data = Application.persistentDataPath;
-		EngineTests.FreshHost();
+		FreshHost();
 		if (keepData) Application.persistentDataPath = data;
 		SpriteResolver.scaleFactor = 1;
 		Screen.SetResolution(720, 1280, true);
