@@ -20,7 +20,7 @@ public class GameController : MonoBehaviour {
 	[HideInInspector]
 	public Texture2D screenshot;
     public bool showDebugOutput;
-	public string serverUrl = "https://api.example/api/ttt/v0.1/index.php";
+    public string serverUrl = "https://api.example/api/ttt/v0.1/index.php";
 	[HideInInspector]
 	public Rect screenshotPlayerRect;
 	public UnityEvent onAuthorizationComplete = new UnityEvent();
