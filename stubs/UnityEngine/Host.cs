@@ -77,13 +77,16 @@ namespace UnityEngine
 		internal static void Awaken(GameObject go)
 		{
 			if (loading > 0 || go.destroyed || !go.activeInHierarchy || IsAsset(go)) return;
-			foreach (var mb in Behaviours(go))
-			{
-				if (mb.destroyed || !go.activeInHierarchy) continue;
-				if (!mb.awoken) { mb.awoken = true; Messages.Call(mb, "Awake"); }
-				if (mb.enabled && !mb.onEnableCalled && go.activeInHierarchy) { mb.onEnableCalled = true; Messages.Call(mb, "OnEnable"); }
-			}
+			foreach (var mb in Behaviours(go)) Wake(mb);
 			foreach (var ch in go.transform.children.ToArray()) Awaken(ch.gameObject);
+		}
+
+		/// Awake once, then OnEnable when enabled, while the object stays active.
+		static void Wake(MonoBehaviour mb)
+		{
+			if (mb.destroyed || !mb.gameObject.activeInHierarchy) return;
+			if (!mb.awoken) { mb.awoken = true; Messages.Call(mb, "Awake"); }
+			if (mb.enabled && !mb.onEnableCalled && mb.gameObject.activeInHierarchy) { mb.onEnableCalled = true; Messages.Call(mb, "OnEnable"); }
 		}
 
 		static void Disable(GameObject go)
@@ -109,16 +112,15 @@ namespace UnityEngine
 
 		internal static void ComponentAdded(Component c)
 		{
-			if (loading > 0 || !(c is MonoBehaviour mb) || !c.gameObject.activeInHierarchy || IsAsset(c.gameObject)) return;
-			mb.awoken = true; Messages.Call(mb, "Awake");
-			if (mb.enabled && c.gameObject.activeInHierarchy) { mb.onEnableCalled = true; Messages.Call(mb, "OnEnable"); }
+			if (loading > 0 || !(c is MonoBehaviour mb) || IsAsset(c.gameObject)) return;
+			Wake(mb);
 		}
 
 		internal static void EnabledChanged(Behaviour b)
 		{
 			if (!(b is MonoBehaviour mb) || !mb.awoken || !b.gameObject.activeInHierarchy) return;
-			if (b.enabled && !mb.onEnableCalled) { mb.onEnableCalled = true; Messages.Call(mb, "OnEnable"); }
-			else if (!b.enabled) DisableBehaviour(mb);
+			if (b.enabled) Wake(mb);
+			else DisableBehaviour(mb);
 		}
 
 		internal static void ScheduleDestroy(Object o, float t) { pendingDestroy.Add((o, Time.time + t)); }
