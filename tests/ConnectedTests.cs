@@ -13,8 +13,7 @@ public class ConnectedTests
 	static void GameOver()
 	{
 		var player = Scene.Play();
-		foreach (var s in GameObject.Find("Spawners").GetComponentsInChildren<MonoBehaviour>()) s.CancelInvoke();
-		GameObject.Find("Spawners").SetActive(false);
+		Scene.StopSpawners();
 		Commands.Wait(14);
 		Assert.Equal("DetailsDialogState", Scene.State);
 	}

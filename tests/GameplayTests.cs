@@ -14,9 +14,7 @@ public class GameplayTests
 	{
 		Scene.Start(before: before);
 		var player = Scene.Play();
-		var spawners = GameObject.Find("Spawners");
-		foreach (var s in spawners.GetComponentsInChildren<MonoBehaviour>()) s.CancelInvoke();
-		spawners.SetActive(false);
+		Scene.StopSpawners();
 		foreach (Transform items in player.currentFloor.GetComponentsInChildren<Transform>().Where(t => t.name == "items_container").ToArray())
 			foreach (Transform item in items) ObjectPool.Destroy(item.gameObject);
 		return player;

@@ -56,6 +56,14 @@ public static class Scene
 		return Get<Tower>("Tower").player;
 	}
 
+	/// Stops the barrel and oil spawners (their timers run on while inactive, as in Unity).
+	public static void StopSpawners()
+	{
+		var spawners = Get<Tower>("Tower").spawnersGameObject;
+		foreach (var s in spawners.GetComponentsInChildren<MonoBehaviour>()) s.CancelInvoke();
+		spawners.SetActive(false);
+	}
+
 	static void SetStatic(System.Type t, string field, object value)
 	{
 		t.GetField(field, BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).SetValue(null, value);
