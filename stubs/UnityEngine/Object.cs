@@ -363,7 +363,6 @@ namespace UnityEngine
 					if (fi.IsInitOnly || fi.IsNotSerialized || !Serialisable(fi.FieldType)) continue;
 					if (stub ? fi.GetCustomAttribute<HostStateAttribute>() == null
 						: !(fi.IsPublic || fi.GetCustomAttribute<SerializeField>() != null)) continue;
-					if (bt == typeof(Component) || bt == typeof(MonoBehaviour) || bt == typeof(Transform) || bt == typeof(Behaviour)) continue;
 					list.Add(fi);
 				}
 			}
