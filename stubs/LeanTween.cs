@@ -116,7 +116,8 @@ public class LTDescr
 	/// Advances by dt; true when the tween has ended.
 	internal bool Step(float dt)
 	{
-		if (kind != Kind.Call && !target) return true;
+		// a tween or delayed call whose object was destroyed is dropped; a call without one runs
+		if (!target && (kind != Kind.Call || !ReferenceEquals(target, null))) return true;
 		if (delay > 0) { delay -= dt; if (delay > 0) return false; dt = -delay; delay = 0; }
 		if (!started) Begin();
 		passed += dt;

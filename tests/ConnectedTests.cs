@@ -65,6 +65,23 @@ public class ConnectedTests
 	}
 
 	[Fact]
+	public void ASignedInPlayerIsSignedInAgainAtTheNextLaunch()
+	{
+		FB.userId = "u" + Guid.NewGuid().ToString("N");
+		Scene.Start();
+		Engine.inst.gameController.StartLogin();
+		Commands.Wait(3.5f);
+		Scene.Start(keepData: true);
+		GameOver();
+		Assert.Null(GameObject.Find("ConnectButton"));
+		Assert.Equal(FB.userName, Rows("FriendsTable").Single().titleLabelMesh.text);
+		Scene.Click("OptionsButton");
+		Scene.Click("FacebookButton");
+		Scene.Start(keepData: true);
+		Assert.False(Engine.inst.gameController.IsLoggedWithFacebook);
+	}
+
+	[Fact]
 	public void TheNewsBannerTakesTheInterstitialsPlaceUntilClosed()
 	{
 		Scene.Start(before: () => PlayerPrefs.SetInt("ad_battle_index", 10));

@@ -165,6 +165,36 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void AFallThroughAGapCostsALifeAndPlayGoesOn()
+	{
+		var player = Play(() => PlayerPrefs.SetInt("booster_upgrade_additional_lives", 1));
+		var block = player.currentFloor.GetComponentsInChildren<FloorBlock>().First(b => b.index == 1);
+		ObjectPool.Destroy(block.gameObject);
+		Commands.Wait(8);   // past the invincibility of the start
+		Steps(1);
+		Commands.Wait(1.5f);
+		Assert.Equal(1, player.lives);
+		Assert.False(player.IsDead);
+		Assert.Equal(0f, player.transform.position.y, 1);
+		Assert.Equal("GameState", Scene.State);
+	}
+
+	[Fact]
+	public void EveryJumpLeavesTheGround()
+	{
+		var player = Play();
+		// a frame of 1/60 s has no physics step one time in six: start a jump on each phase
+		for (int i = 0; i < 6; i++)
+		{
+			Commands.Key("Jump");
+			Commands.Wait(0.15f);
+			Assert.True(player.transform.position.y > 0.3f, "jump " + i);
+			Commands.Wait(1.5f);
+			Host.Frame(1f / 60);
+		}
+	}
+
+	[Fact]
 	public void TheTapToGoTutorialPausesUntilATapAndIsShownOnce()
 	{
 		Scene.Start();
@@ -215,6 +245,27 @@ public class GameplayTests
 		Assert.Equal("GameState", Scene.State);
 		Assert.True(Tower.player.gameObject.activeSelf);
 		Assert.NotSame(player, Tower.player);
+	}
+
+	[Fact]
+	public void AfterReplayBarrelsBreakWithTheirSoundAndOldTweensStop()
+	{
+		var player = Play();
+		Commands.Wait(14);
+		Assert.Equal("DetailsDialogState", Scene.State);
+		var spikes = Place(Theme.floorSpikeBlockPrefab, player, 4);
+		Commands.Wait(1.1f);   // its rise is due in about 2 s
+		Scene.Click("ReplayButton");
+		Commands.Wait(3);
+		Assert.False(spikes);
+		Scene.StopSpawners();
+		var barrel = ObjectPool.Create(Scene.Get<ObstacleFactory>("FallingBarrelFactory").prefabs[0].obstacle);
+		barrel.transform.position = GameObject.Find("ObstacleKiller").transform.position + new Vector3(0, 1, 0);
+		barrel.GetComponent<FallingObject>().StartFalling();
+		Commands.Wait(1);
+		Assert.False(barrel.activeSelf);
+		Assert.Contains(GameObject.Find("AudioSources").GetComponentsInChildren<ReusedAudioSource>(), s => s.GetComponent<AudioSource>().clip.name == "BarrelBreak");
+		Assert.Empty(Host.Errors);
 	}
 
 	[Fact]

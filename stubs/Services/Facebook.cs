@@ -1,6 +1,7 @@
 // Stand-in for the social sign-in SDK (Facebook.Unity): one local user on this machine. Init
 // calls back at once, logins grant the permissions asked unless a test makes the user refuse,
-// and the Graph calls the game makes are answered from memory.
+// the session is kept in a file under persistentDataPath (as the SDK keeps it on the device), and
+// the Graph calls the game makes are answered from memory.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -51,11 +52,24 @@ namespace Facebook.Unity
 		public static bool IsInitialized { get; private set; }
 		public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
+		/// The session is kept on the device: the user id, then the granted permissions, a line each.
+		static string SessionFile { get { return System.IO.Path.Combine(Application.persistentDataPath, "fb_session.txt"); } }
+
 		public static void Init(InitDelegate onInit, HideUnityDelegate onHideUnity)
 		{
 			IsInitialized = true;
 			onHide = onHideUnity;
+			if (AccessToken.CurrentAccessToken == null && System.IO.File.Exists(SessionFile))
+			{
+				var lines = System.IO.File.ReadAllLines(SessionFile);
+				SetToken(lines[0], lines.Skip(1).ToList());
+			}
 			onInit?.Invoke();
+		}
+		static void SetToken(string id, List<string> permissions)
+		{
+			AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + id, UserId = id, Permissions = permissions };
+			lock (issuedTokens) issuedTokens[AccessToken.CurrentAccessToken.TokenString] = id;
 		}
 		public static void ActivateApp() { Debug.Log("FB: ActivateApp"); }
 		public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback) { LogIn(permissions, callback); }
@@ -69,19 +83,20 @@ namespace Facebook.Unity
 			if (granted.Count == 0 && AccessToken.CurrentAccessToken == null) result.Error = "User cancelled login";
 			else
 			{
-				AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + userId, UserId = userId, Permissions = had.Union(granted).ToList() };
-				lock (issuedTokens) issuedTokens[AccessToken.CurrentAccessToken.TokenString] = userId;
+				SetToken(userId, had.Union(granted).ToList());
+				System.IO.Directory.CreateDirectory(Application.persistentDataPath);
+				System.IO.File.WriteAllLines(SessionFile, new[] { userId }.Concat(AccessToken.CurrentAccessToken.Permissions));
 			}
 			result.AccessToken = AccessToken.CurrentAccessToken;
 			onHide?.Invoke(true);
 			callback?.Invoke(result);
 		}
-		public static void LogOut() { AccessToken.CurrentAccessToken = null; }
+		public static void LogOut() { AccessToken.CurrentAccessToken = null; System.IO.File.Delete(SessionFile); }
 		static readonly Dictionary<string, string> issuedTokens = new Dictionary<string, string>();
 		/// The user a token was issued to (what the game's server asks the sign-in service); null if none.
 		public static string UserOfToken(string token) { lock (issuedTokens) return token != null && issuedTokens.TryGetValue(token, out var id) ? id : null; }
-		/// Resets the local user (what a fresh install would have).
-		public static void Reset() { LogOut(); IsInitialized = false; score = null; refusedPermissions.Clear(); }
+		/// Forgets what an app restart would (the session file stays).
+		public static void Reset() { AccessToken.CurrentAccessToken = null; IsInitialized = false; score = null; refusedPermissions.Clear(); }
 
 		public static void API(string query, HttpMethod method, FacebookDelegate<IGraphResult> callback, Dictionary<string, string> formData = null)
 		{

@@ -49,9 +49,9 @@ namespace UnityEngine
 		static void DoLoadScene()
 		{
 			sceneLoadPending = false;
+			// prefabs are assets: they outlive scene loads
 			foreach (var go in objects.ToArray())
-				if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad) DestroyNow(go);
-			assets.RemoveWhere(a => !a.keepOnLoad);
+				if (!go.destroyed && go.transform.parent == null && !go.keepOnLoad && !IsAsset(go)) DestroyNow(go);
 			int first = objects.Count;
 			loading++;
 			try { composeScene?.Invoke(); }

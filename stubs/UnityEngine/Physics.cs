@@ -25,15 +25,17 @@ namespace UnityEngine
 		public Vector3 position { get { return transform.position; } set { transform.position = value; } }
 		public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 		public void MovePosition(Vector3 p) { transform.position = p; }
+		/// Forces wait for the next physics step, as in the engine: setting velocity before it keeps them.
+		internal Vector3 pendingVelocity;
 		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
 		{
 			if (isKinematic) return;
 			switch (mode)
 			{
-				case ForceMode.Impulse: velocity += f / mass; break;
-				case ForceMode.VelocityChange: velocity += f; break;
-				case ForceMode.Acceleration: velocity += f * Time.fixedDeltaTime; break;
-				default: velocity += f / mass * Time.fixedDeltaTime; break;
+				case ForceMode.Impulse: pendingVelocity += f / mass; break;
+				case ForceMode.VelocityChange: pendingVelocity += f; break;
+				case ForceMode.Acceleration: pendingVelocity += f * Time.fixedDeltaTime; break;
+				default: pendingVelocity += f / mass * Time.fixedDeltaTime; break;
 			}
 		}
 	}
@@ -165,10 +167,14 @@ namespace UnityEngine
 		internal static void Step(float dt)
 		{
 			var colliders = LiveColliders();
-			var bodies = colliders.Select(c => c.attachedRigidbody).Where(b => b != null).Distinct().ToList();
+			// every active body moves, with or without live colliders
+			var bodies = Host.AllObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Rigidbody>()).ToList();
 			foreach (var body in bodies)
 			{
+				var pending = body.pendingVelocity;
+				body.pendingVelocity = Vector3.zero;
 				if (body.isKinematic || body.destroyed) continue;
+				body.velocity += pending;
 				if (body.useGravity) body.velocity += gravity * dt;
 				var fc = body.constraints;
 				var v = body.velocity;
