@@ -11,7 +11,7 @@ namespace TMPro
 		public string text { get { return m_text; } set { m_text = value ?? ""; } }
 		[HostState] public float fontSize = 36, fontSizeMax = 72;
 		[HostState] public bool enableAutoSizing;
-		[HostState] public Material fontSharedMaterial;
+		[HostState] public Material fontSharedMaterial = new Material((Shader)null) { name = "Font" };
 		public float alpha { get { return color.a; } set { var c = color; c.a = value; color = c; } }
 		public override string ToString() { return name + ": " + text; }
 	}

@@ -21,6 +21,9 @@ public class ComponentTests
 		var scroll = GameObject.Find("Scroll").GetComponent<ScrollRect>();
 		Assert.False(scroll.enabled);
 		Assert.False(scroll.verticalScrollbar.gameObject.activeSelf);
+		var scrollParent = (RectTransform)scroll.transform.parent;
+		Assert.True(scrollParent.offsetMin.y > 0);   // centred: the spare height is split above and below
+		Assert.Equal(-scrollParent.offsetMin.y, scrollParent.offsetMax.y);
 		Scene.Click("CloseButton");
 
 		Scene.UI.GetComponent<ScreenManager>().ShowStateWithName("ShopDialogState");

@@ -51,6 +51,9 @@ public class GameplayTests
 	{
 		var player = Play();
 		float cameraY = GameObject.Find("CameraRig").transform.position.y;
+		Commands.Swipe("up");
+		Commands.Wait(1.5f);
+		Assert.Equal(0, player.score);   // a swipe is no tap
 		Steps(2);
 		Assert.Equal(2, player.currentBlockIndex);
 		Assert.Equal(2, player.score);
@@ -82,6 +85,8 @@ public class GameplayTests
 		Assert.True(Tower.bottomFloor.index >= 2);
 		Assert.Null(GameObject.Find("floor_0001"));
 		Assert.NotNull(GameObject.Find("floor_0008"));
+		// the oil rides at the top of the screen
+		Assert.Equal(Camera.main.transform.position.y + Camera.main.orthographicSize, GameObject.Find("OilSpawner").transform.position.y, 1);
 	}
 
 	[Fact]
@@ -266,6 +271,25 @@ public class GameplayTests
 		Assert.False(barrel.activeSelf);
 		Assert.Contains(GameObject.Find("AudioSources").GetComponentsInChildren<ReusedAudioSource>(), s => s.GetComponent<AudioSource>().clip.name == "BarrelBreak");
 		Assert.Empty(Host.Errors);
+	}
+
+	[Fact]
+	public void RollingBarrelsRollDownFloorByFloorAndTheJumpHintShows()
+	{
+		var player = Play(() => PlayerPrefs.SetInt("booster_upgrade_additional_lives", 1));
+		Tower.spawnersGameObject.SetActive(true);
+		Tower.spawnersGameObject.GetComponentInChildren<FrequencySpawner>().Invoke("SpawnTick", 0);
+		Commands.Wait(0.1f);
+		var barrel = Object.FindObjectsOfType<MovedObstacle>().Single(m => m.gameObject.HasTag("RollingBarrel"));
+		var floors = new System.Collections.Generic.List<int>();
+		for (int i = 0; i < 300 && Time.timeScale > 0; i++)
+		{
+			Commands.Wait(0.1f);
+			int floor = Mathf.RoundToInt(barrel.transform.position.y / 7);
+			if (barrel.GetComponent<Rigidbody>().velocity.y == 0 && (floors.Count == 0 || floors[floors.Count - 1] != floor)) floors.Add(floor);
+		}
+		Assert.Equal(new[] { 3, 2, 1, 0 }, floors);
+		Assert.Equal("Swipe up to jump!", Scene.Label("TutorialLabel"));
 	}
 
 	[Fact]

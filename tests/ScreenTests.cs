@@ -47,6 +47,7 @@ public class ScreenTests
 	{
 		Scene.Start();
 		Assert.Equal("WelcomeScreenState", Scene.State);
+		Assert.Null(GameObject.Find("Logo"));   // it drops in after the splash
 		Assert.Same(Scene.UI.GetComponent<ScreenManager>().uiSnapshot, AudioMixerSnapshot.current);
 		Commands.Tap();
 		Assert.Equal("WelcomeScreenState", Scene.State);
@@ -97,9 +98,12 @@ public class ScreenTests
 		Assert.Equal(9950, Scene.Data.coins);
 		Assert.Equal(1, Scene.Data.rocketBooster.upgradeIndex);
 		Assert.Equal("9950", Scene.Label("Wallet"));
+		var rocket = GameObject.Find("RocketBoost").GetComponent<BoosterItem>();
+		Assert.Equal(Color.white, rocket.costLabel.color);
 		Scene.Data.rocketBooster.upgradeIndex = 6;
 		Scene.Click("RocketBoost");
 		Assert.Equal("Boost is fully upgraded!", Scene.Label("Description"));
+		Assert.Equal("Maxed", rocket.progressLabel.text);
 		Scene.Click("Button1");
 
 		Scene.Click("DoubleCoinsItem");
