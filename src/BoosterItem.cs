@@ -37,8 +37,9 @@ public class BoosterItem : MonoBehaviour
             var timeLimitedBooster = (booster as TimeLimitedBooster);
             if (booster.canUpgrade)
             {
-                // Shows the seconds the next upgrade adds, e.g. value 10, next 15 gives " +5s".
-                titleLabel.text = _titleString + " +" + (timeLimitedBooster.nextBoosterValue - timeLimitedBooster.boosterValue) + "s";
+                // Shows the seconds the next upgrade adds, e.g. value 10, next 15 gives " +5s"; the
+                // float difference is rounded to the hundredths the values are given in.
+                titleLabel.text = _titleString + " +" + (timeLimitedBooster.nextBoosterValue - timeLimitedBooster.boosterValue).ToString("0.##") + "s";
             }
             else
             {

@@ -389,8 +389,10 @@ public class DetailsScreenView : ScreenView, Prinovio.ITableViewDataSource
 
     void OnScoreSentSuccess()
     {
-        // Records the highscore value sent, so later entries resend only when it increases.
+        // Records the highscore value sent, so later entries resend only when it increases, and
+        // refreshes the global table that now holds it.
         _sentPlayerScore = Engine.inst.playerDataManager.highscore;
+        RequestGlobalLeaderboard();
     }
 
     void OnScoreSentFailed()

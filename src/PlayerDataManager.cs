@@ -264,6 +264,7 @@ public class PlayerDataManager : MonoBehaviour, IStoreListener
 		foreach(var s in skins_info)
 		{
 			PlayerPrefs.DeleteKey("bought_skin_" + s.name);
+			s.bought = s.cost == 0;
 		}
 		
 		PlayerPrefs.DeleteKey("tappingTutorialTimes");

@@ -50,6 +50,7 @@ public class ConnectedTests
 
 		Scene.Click("GlobalTab");
 		var rows = Rows("GlobalTable");
+		Assert.Contains(rows, r => r.background.color == r.activeItemColor);   // the player's row, after the send
 		Assert.Equal(Enumerable.Range(1, rows.Length).Select(i => i.ToString()), rows.Select(r => r.rankLabel.text));
 		Assert.Equal(Color.gray, GameObject.Find("FriendsTab").GetComponentInChildren<TabButtonLabel>().GetComponent<TMPro.TMP_Text>().color);
 

@@ -100,6 +100,8 @@ public class ScreenTests
 		Assert.Equal("9950", Scene.Label("Wallet"));
 		var rocket = GameObject.Find("RocketBoost").GetComponent<BoosterItem>();
 		Assert.Equal(Color.white, rocket.costLabel.color);
+		Scene.Click("RocketBoost");
+		Assert.Equal("Rocket +0.4s", rocket.titleLabel.text);   // 1.5 - 1.1, not its float noise
 		Scene.Data.rocketBooster.upgradeIndex = 6;
 		Scene.Click("RocketBoost");
 		Assert.Equal("Boost is fully upgraded!", Scene.Label("Description"));
@@ -160,6 +162,15 @@ public class ScreenTests
 		Assert.Equal(200, Scene.Data.coins);
 		Assert.Equal("knight", PlayerPrefs.GetString("current_skin"));
 		Assert.Equal(1, Scene.Get<Tower>("Tower").player.currentSkinIndex);
+
+		Open("OptionsDialogState");
+		Scene.Click("VersionButton");
+		Scene.Click("ClearDataButton");
+		Open("CharactersDialogState");
+		Scene.Click("PreviousButton");
+		Scene.Click("SelectButton");   // back in the free one
+		Scene.Click("NextButton");
+		Assert.Equal("300", Scene.Label("Text"));   // the knight is bought no more
 	}
 
 	[Fact]
