@@ -60,15 +60,18 @@ public static class Commands
 		return true;
 	}
 
-	/// A keyboard button: Jump, Fire2, or Left/Right for the Horizontal axis.
-	public static void Key(string name)
+	/// Keyboard buttons pressed together: Jump, Fire2, or Left/Right for the Horizontal axis.
+	public static void Key(string names)
 	{
-		string button = name == "Left" || name == "Right" ? "Horizontal" : name;
 		var down = new Input.FrameInput();
-		down.buttonsDown.Add(button);
 		var up = new Input.FrameInput();
-		up.buttonsUp.Add(button);
-		if (button == "Horizontal") down.axes[button] = up.axes[button] = name == "Left" ? -1 : 1;
+		foreach (var name in names.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			string button = name == "Left" || name == "Right" ? "Horizontal" : name;
+			down.buttonsDown.Add(button);
+			up.buttonsUp.Add(button);
+			if (button == "Horizontal") down.axes[button] = up.axes[button] = name == "Left" ? -1 : 1;
+		}
 		Input.Feed(down);
 		Input.Feed(up);
 		RunQueued();
@@ -88,8 +91,10 @@ public static class Commands
 		var ui = GameObject.Find("UIController");
 		var state = ui ? ui.GetComponent<ScreenManager>().currentState : null;
 		var lines = new List<string> { "[" + (state ? state.name : "-") + "]" + (Time.timeScale == 0 ? " (paused)" : "") };
-		var labels = AllActive<Graphic>().Where(g => !(g is TextMeshPro)).Select(g => g is TMP_Text t ? (g.name, t.text) : g is Text x ? (g.name, x.text) : (null, null))
-			.Where(p => p.Item1 != null && p.Item2 != "" && !(p.Item1 == "Text")).Select(p => p.Item1 + ": " + p.Item2.Replace("\n", " "));
+		// a button's title (its label named Text) is printed under the button's name
+		string Name(Graphic g) { return g.name == "Text" && g.transform.parent.GetComponent<Button>() ? g.transform.parent.name : g.name; }
+		var labels = AllActive<Graphic>().Where(g => !(g is TextMeshPro)).Select(g => g is TMP_Text t ? (Name(g), t.text) : g is Text x ? (Name(g), x.text) : (null, null))
+			.Where(p => p.Item1 != null && p.Item2 != "").Select(p => p.Item1 + ": " + p.Item2.Replace("\n", " "));
 		lines.Add("  " + string.Join(" | ", labels));
 		var buttons = AllActive<Button>().Where(b => b.enabled && b.IsInteractable()).Select(b => b.name).Distinct();
 		lines.Add("  buttons: " + string.Join(" ", buttons));

@@ -1,5 +1,5 @@
 // The start: composes the game's scene, then reads one command a line and prints the screen.
-//   wait SECONDS | tap | swipe up|down|left|right | click NAME | key NAME | quit
+//   wait SECONDS | tap | swipe up|down|left|right | click NAME | key NAME [NAME...] | quit
 using System;
 using System.Globalization;
 using UnityEngine;
@@ -34,7 +34,7 @@ public static class Program
 					case "swipe": Commands.Swipe(arg); break;
 					case "click": if (!Commands.Click(arg)) Console.WriteLine("no active button " + arg); break;
 					case "key": Commands.Key(arg); break;
-					default: Console.WriteLine("commands: wait SECONDS, tap, swipe up|down|left|right, click NAME, key NAME, quit"); break;
+					default: Console.WriteLine("commands: wait SECONDS, tap, swipe up|down|left|right, click NAME, key NAME [NAME...], quit"); break;
 				}
 				Console.WriteLine(Commands.Screen_());
 			}

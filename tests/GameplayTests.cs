@@ -156,6 +156,19 @@ public class GameplayTests
 	}
 
 	[Fact]
+	public void FireWithADirectionKillsAZombieAsASidewaysSwipeDoes()
+	{
+		var player = Play();
+		Commands.Wait(8);   // past the invincibility of the start
+		var zombie = Place(Theme.enemyFactory.prefabs[0].obstacle, player, 1);
+		zombie.GetComponent<JumpingObstacle>().floor = player.currentFloor;
+		Commands.Key("Fire2 Right");
+		Commands.Wait(0.5f);
+		Assert.False(zombie.activeSelf);
+		Assert.False(player.IsDead);
+	}
+
+	[Fact]
 	public void AHitBeforeAGapPutsThePlayerPastIt()
 	{
 		var player = Play();

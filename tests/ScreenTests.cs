@@ -181,12 +181,13 @@ public class ScreenTests
 		Scene.Click("MenuButton");
 		Assert.Equal("WelcomeOptionsDialogState", Scene.State);
 		Assert.Equal("Ver. 1.0", Scene.Label("Version"));
-		Assert.Equal("Sound OFF", Scene.Label("Text"));
+		Assert.Contains("SoundButton: Sound OFF", Commands.Screen_());
 		var click = GameObject.Find("UIController").transform.Find("ButtonClick").GetComponent<AudioSource>();
 		int clicks = click.playCount;
 		Scene.Click("SoundButton");
 		Assert.Equal(0, AudioListener.volume);
 		Assert.Equal(1, PlayerPrefs.GetInt("muted"));
+		Assert.Contains("SoundButton: Sound ON", Commands.Screen_());
 		Assert.True(click.playCount > clicks);
 
 		Scene.Click("CreditsButton");
