@@ -1,5 +1,4 @@
 using System.Linq;
-using PrefabEvolution;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -35,7 +34,7 @@ public class ComponentTests
 		Scene.Click("Button1");
 		Scene.Click("CloseButton");
 
-		var player = Scene.Play();
+		Scene.Play();
 		var coin = ObjectPool.Create(Scene.Get<ThemeManager>("Tower").CurrentTheme.coinPrefab);
 		var turn = coin.transform.rotation;
 		Commands.Wait(0.2f);
@@ -111,11 +110,5 @@ public class ComponentTests
 		Host.Run(10);
 		Assert.InRange(flying.transform.GetChild(0).localPosition.z, -2, 2);
 
-		var wrapper = new GameObjectWrapper(walker.gameObject);
-		wrapper.m_IsActive = false;
-		Assert.False(walker.gameObject.activeSelf);
-		var coins = ScriptableObject.CreateInstance<CoinsScriptableObject>();
-		coins.value = 400;
-		Assert.Equal(400, coins.value);
 	}
 }

@@ -12,7 +12,7 @@ public class ConnectedTests
 {
 	static void GameOver()
 	{
-		var player = Scene.Play();
+		Scene.Play();
 		Scene.StopSpawners();
 		Commands.Wait(14);
 		Assert.Equal("DetailsDialogState", Scene.State);

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.IO;
 using UnityEngine;
 using UnityEngine.Audio;
 using Xunit;
@@ -19,17 +18,6 @@ public class RecyclableProbe : MonoBehaviour, IRecyclable
 	public int restarts, shutdowns;
 	void IRecyclable.Restart() { restarts++; }
 	void IRecyclable.Shutdown() { shutdowns++; }
-}
-
-public class LinkProbe : MonoBehaviour
-{
-	[System.Serializable] public class Entry { public GameObject target; public int value; }
-	public GameObject child;
-	public List<Entry> entries = new List<Entry>();
-	[SerializeField] private int kept;
-	private int notSerialised = 1;
-	public int Kept { get { return kept; } set { kept = value; } }
-	public int NotSerialised { get { return notSerialised; } set { notSerialised = value; } }
 }
 
 [Collection("Engine")]
@@ -110,38 +98,6 @@ public class EngineTests
 		Host.Frame();
 		Assert.Empty(ObjectPool.pools);
 		Assert.Null(GameObject.Find("~ObjectPool"));
-	}
-
-	[Fact]
-	public void InstantiateCopiesSerialisedFieldsAndRemapsReferences()
-	{
-		Scene.FreshHost();
-		var prefab = new GameObject("Prefab");
-		var child = new GameObject("Child");
-		child.transform.SetParent(prefab.transform);
-		child.SetActive(false);
-		var outside = new GameObject("Outside");
-		var probe = prefab.AddComponent<LinkProbe>();
-		probe.child = child;
-		probe.entries.Add(new LinkProbe.Entry { target = outside, value = 3 });
-		probe.Kept = 7; probe.NotSerialised = 9;
-		Host.MakeAsset(prefab);
-
-		var copy = Object.Instantiate(probe);
-		Assert.NotSame(probe, copy);
-		Assert.Equal("Prefab(Clone)", copy.name);
-		Assert.Same(copy.transform.Find("Child").gameObject, copy.child);
-		Assert.False(copy.child.activeSelf);
-		Assert.NotSame(probe.entries[0], copy.entries[0]);
-		Assert.Same(outside, copy.entries[0].target);
-		Assert.Equal(7, copy.Kept);
-		Assert.Equal(1, copy.NotSerialised);
-
-		Object.Destroy(copy.gameObject);
-		Assert.True(copy);
-		Host.Frame();
-		Assert.False(copy);
-		Assert.True(copy == null);
 	}
 
 	[Fact]

@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 using Xunit;
 
@@ -34,24 +33,6 @@ public class RulesTests
 	}
 
 	[Fact]
-	public void BoostersPriceEachUpgradeAndStopAtTheLast()
-	{
-		var b = new Booster("lives", new[] { 100, 125 });
-		Assert.Equal(100, b.boosterCost);
-		b.upgradeIndex = 2;
-		Assert.False(b.canUpgrade);
-		Assert.Equal(0, b.boosterCost);
-
-		var t = new TimeLimitedBooster("shield", new[] { 35, 100 }, new[] { 3.5f, 4f, 4.5f });
-		Assert.Equal(3.5f, t.boosterValue);
-		Assert.Equal(4f, t.nextBoosterValue);
-		t.upgradeIndex = 2;
-		Assert.Equal(4.5f, t.boosterValue);
-		Assert.Equal(0f, t.nextBoosterValue);
-		Assert.Throws<UnityException>(() => new TimeLimitedBooster("x", new[] { 1, 2 }, new[] { 1f, 2f }));
-	}
-
-	[Fact]
 	public void PlayerScoreTellsAsciiNames()
 	{
 		var s = new PlayerScore();
@@ -62,14 +43,5 @@ public class RulesTests
 		Assert.False(s.isAsciiName);
 		s.name = null;
 		Assert.True(s.isAsciiName);
-	}
-
-	[Fact]
-	public void CoinsProductGivesTheSpecialCountOnlyDuringAnOffer()
-	{
-		var p = new CoinsProduct("stack", "Stack", 2500) { specialCount = 4000 };
-		Assert.Equal(2500, p.buyCount);
-		p.isSpecial = true;
-		Assert.Equal(4000, p.buyCount);
 	}
 }

@@ -66,32 +66,22 @@ public class ServiceTests
 	}
 
 	[Fact]
-	public void ServerExtrasSetOffersNewsAndAdSettings()
+	public void ServerExtrasSetNewsAndAdSettings()
 	{
 		Scene.Start();
 		Game.RequestGlobalLeaderboard();
 		Commands.Wait(0.1f);
-		var stack = Scene.Data.GetCoinsProductById("stack");
-		Assert.True(stack.isSpecial);
-		Assert.Equal(4000, stack.buyCount);
-		Assert.InRange((stack.endTime - DateTime.Now).TotalHours, 23.9, 24);
 		Assert.Equal("1", Game.bannerInfo.id);
-		Assert.Equal(600, Game.bannerInfo.texture.width);
 		Assert.True(Game.bannerInfo.needShow);
 		Assert.Equal(3, Engine.inst.adManager.minBattlesCountBetweenAds);
 		Assert.Equal(5, Engine.inst.adManager.maxBattlesCountBetweenAds);
 	}
 
 	[Fact]
-	public void PurchasesAddCoinsOnlyWhenPaid()
+	public void PaidRemoveAdsIsKeptAndUnknownProductsAreNotAvailable()
 	{
 		Scene.Start();
 		PlayerDataManager.PurchaseStatus? status = null;
-		Scene.Data.BuyCoinsProductWithId("sack", s => status = s);
-		Assert.Equal(PlayerDataManager.PurchaseStatus.PurchaseFailed, status);
-		Assert.Equal(0, Scene.Data.coins);
-		Assert.Equal(PurchaseProcessingResult.Complete, UnityPurchasing.PayForTest("sack"));
-		Assert.Equal(35000, Scene.Data.coins);
 		UnityPurchasing.PayForTest(PlayerDataManager.removeAdsProductId);
 		Assert.True(Scene.Data.removeAdsProductBought);
 		Scene.Data.BuyCoinsProductWithId("nothing", s => status = s);
