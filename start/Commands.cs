@@ -81,7 +81,7 @@ public static class Commands
 
 	static IEnumerable<T> AllActive<T>() where T : Component
 	{
-		return UnityEngine.Object.FindObjectsOfType<T>().Where(c => c.gameObject.activeInHierarchy);
+		return UnityEngine.Object.FindObjectsOfType<T>();
 	}
 
 	/// The current state, the active labels with their text, the active buttons and the log lines

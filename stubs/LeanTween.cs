@@ -6,7 +6,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
-public enum LeanTweenType { notUsed, linear, easeInCirc, once, pingPong, clamp }
+public enum LeanTweenType { linear, easeInCirc }
 
 public class LTDescr
 {
@@ -41,7 +41,6 @@ public class LTDescr
 	public LTDescr setIgnoreTimeScale(bool v) { ignoreTimeScale = v; return this; }
 	public LTDescr setOnComplete(Action a) { onComplete = a; return this; }
 	public LTDescr setOnUpdate(Action<float> a) { onUpdateFloat = a; return this; }
-	public LTDescr setOnUpdate(Action<Color> a) { onUpdateColor = a; return this; }
 	public LTDescr setRecursive(bool v) { recursive = v; return this; }
 
 	IEnumerable<object> AlphaTargets()
@@ -167,7 +166,6 @@ public static class LeanTween
 	public static LTDescr scale(RectTransform rt, Vector3 to, float time) { return Add(LTDescr.Kind.Scale, rt.gameObject, to, time); }
 	public static LTDescr scaleY(GameObject go, float to, float time) { return Add(LTDescr.Kind.ScaleY, go, to, time); }
 	public static LTDescr rotateY(GameObject go, float to, float time) { return Add(LTDescr.Kind.RotateY, go, to, time); }
-	public static LTDescr alpha(GameObject go, float to, float time) { return Add(LTDescr.Kind.Alpha, go, to, time); }
 	public static LTDescr alpha(RectTransform rt, float to, float time) { return Add(LTDescr.Kind.Alpha, rt.gameObject, to, time); }
 	public static LTDescr value(GameObject go, float from, float to, float time)
 	{

@@ -13,7 +13,6 @@ namespace TMPro
 		[HostState] public bool enableAutoSizing;
 		[HostState] public Material fontSharedMaterial = new Material((Shader)null) { name = "Font" };
 		public float alpha { get { return color.a; } set { var c = color; c.a = value; color = c; } }
-		public override string ToString() { return name + ": " + text; }
 	}
 	public class TextMeshPro : TMP_Text { }
 	public class TextMeshProUGUI : TMP_Text { }

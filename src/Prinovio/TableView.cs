@@ -21,19 +21,6 @@ namespace Prinovio
 		private readonly Dictionary<string, LinkedList<TableViewCell>> _reusableCells = new Dictionary<string, LinkedList<TableViewCell>>();
 		private float _lastScrollPosition = -1;
 
-		void Awake()
-		{
-			_scrollRect = GetComponent<ScrollRect>();
-		}
-
-		public Range visibleRowRange { get { return _visibleRowRange; } }
-
-		public TableViewCell GetCellAtRow(int row)
-		{
-			TableViewCell cell;
-			return _visibleCells.TryGetValue(row, out cell) ? cell : null;
-		}
-
 		public void ReloadData()
 		{
 			if (_scrollRect == null)

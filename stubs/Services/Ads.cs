@@ -2,7 +2,6 @@
 // shown; a rewarded video ends Finished unless a test sets another result, an interstitial loads
 // unless a test makes it fail, and closes as soon as it is shown.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine.Advertisements
 {
@@ -15,11 +14,9 @@ namespace UnityEngine.Advertisements
 		public static bool isSupported = true;
 		public static bool ready = true;
 		public static ShowResult nextResult = ShowResult.Finished;
-		public static int shownCount;
 		public static bool IsReady(string placementId) { return ready; }
 		public static void Show(string placementId, ShowOptions options)
 		{
-			shownCount++;
 			Debug.Log("Advertisement: showed " + placementId + ", " + nextResult);
 			options?.resultCallback?.Invoke(nextResult);
 		}
@@ -28,15 +25,13 @@ namespace UnityEngine.Advertisements
 
 namespace GoogleMobileAds.Api
 {
-	public class AdFailedToLoadEventArgs : EventArgs { public string Message; }
+	public class AdFailedToLoadEventArgs : EventArgs { }
 	public class AdRequest
 	{
-		public readonly List<string> testDevices = new List<string>();
 		public class Builder
 		{
-			readonly AdRequest request = new AdRequest();
-			public Builder AddTestDevice(string id) { request.testDevices.Add(id); return this; }
-			public AdRequest Build() { return request; }
+			public Builder AddTestDevice(string id) { return this; }
+			public AdRequest Build() { return new AdRequest(); }
 		}
 	}
 	public class InterstitialAd
@@ -44,13 +39,12 @@ namespace GoogleMobileAds.Api
 		public static bool failLoads;
 		public static int shownCount;
 		bool loaded;
-		public readonly string adUnitId;
 		public event EventHandler<AdFailedToLoadEventArgs> OnAdFailedToLoad;
 		public event EventHandler<EventArgs> OnAdClosed;
-		public InterstitialAd(string adUnitId) { this.adUnitId = adUnitId; }
+		public InterstitialAd(string adUnitId) { }
 		public void LoadAd(AdRequest request)
 		{
-			if (failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs { Message = "No fill" });
+			if (failLoads) OnAdFailedToLoad?.Invoke(this, new AdFailedToLoadEventArgs());
 			else loaded = true;
 		}
 		public bool IsLoaded() { return loaded; }
@@ -62,6 +56,5 @@ namespace GoogleMobileAds.Api
 			UnityEngine.Debug.Log("InterstitialAd: shown");
 			OnAdClosed?.Invoke(this, EventArgs.Empty);
 		}
-		public void Destroy() { loaded = false; }
 	}
 }

@@ -1,5 +1,6 @@
-// Stand-in for the analytics plug-in (GoogleAnalyticsV3, EventHitBuilder) and the native share
-// plug-in: they record and log what they are given; nothing is sent or shared.
+// Stand-in for the analytics plug-in (GoogleAnalyticsV3, EventHitBuilder), which logs the events
+// it is given, and the native share plug-in, which records and logs what it is given; nothing is
+// sent or shared.
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -18,14 +19,13 @@ public class GoogleAnalyticsV3 : MonoBehaviour
 {
 	static GoogleAnalyticsV3 instance;
 	public string bundleIdentifier, bundleVersion, productName;
-	public readonly List<EventHitBuilder> events = new List<EventHitBuilder>();
 	void Awake() { instance = this; }
 	public static GoogleAnalyticsV3 getInstance() { return instance; }
 	public void LogEvent(string category, string action, string label, long value)
 	{
 		LogEvent(new EventHitBuilder().SetEventCategory(category).SetEventAction(action).SetEventLabel(label).SetEventValue(value));
 	}
-	public void LogEvent(EventHitBuilder b) { events.Add(b); Debug.Log("Analytics: " + b); }
+	public void LogEvent(EventHitBuilder b) { Debug.Log("Analytics: " + b); }
 }
 
 public static class NativeShare

@@ -12,23 +12,20 @@ namespace Facebook.Unity
 	public delegate void InitDelegate();
 	public delegate void HideUnityDelegate(bool isUnityShown);
 	public delegate void FacebookDelegate<T>(T result) where T : IResult;
-	public enum HttpMethod { GET, POST, DELETE }
+	public enum HttpMethod { GET, POST }
 
 	public interface IResult
 	{
 		string Error { get; }
 		IDictionary<string, object> ResultDictionary { get; }
-		string RawResult { get; }
 	}
-	public interface ILoginResult : IResult { AccessToken AccessToken { get; } }
+	public interface ILoginResult : IResult { }
 	public interface IGraphResult : IResult { Texture2D Texture { get; } }
 
 	class Result : ILoginResult, IGraphResult
 	{
 		public string Error { get; set; }
 		public IDictionary<string, object> ResultDictionary { get; set; }
-		public string RawResult { get; set; }
-		public AccessToken AccessToken { get; set; }
 		public Texture2D Texture { get; set; }
 	}
 
@@ -36,7 +33,6 @@ namespace Facebook.Unity
 	{
 		public static AccessToken CurrentAccessToken { get; internal set; }
 		public string TokenString { get; internal set; }
-		public string UserId { get; internal set; }
 		public IEnumerable<string> Permissions { get; internal set; }
 	}
 
@@ -68,7 +64,7 @@ namespace Facebook.Unity
 		}
 		static void SetToken(string id, List<string> permissions)
 		{
-			AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + id, UserId = id, Permissions = permissions };
+			AccessToken.CurrentAccessToken = new AccessToken { TokenString = "token-" + id, Permissions = permissions };
 			lock (issuedTokens) issuedTokens[AccessToken.CurrentAccessToken.TokenString] = id;
 		}
 		public static void ActivateApp() { Debug.Log("FB: ActivateApp"); }
@@ -87,7 +83,6 @@ namespace Facebook.Unity
 				System.IO.Directory.CreateDirectory(Application.persistentDataPath);
 				System.IO.File.WriteAllLines(SessionFile, new[] { userId }.Concat(AccessToken.CurrentAccessToken.Permissions));
 			}
-			result.AccessToken = AccessToken.CurrentAccessToken;
 			onHide?.Invoke(true);
 			callback?.Invoke(result);
 		}
@@ -123,7 +118,6 @@ namespace Facebook.Unity
 				else r.Texture = new Texture2D(formData != null && formData.ContainsKey("width") ? int.Parse(formData["width"]) : 50, formData != null && formData.ContainsKey("height") ? int.Parse(formData["height"]) : 50);
 			}
 			else r.Error = "Unknown path " + query;
-			r.RawResult = Facebook.MiniJSON.Json.Serialize(r.ResultDictionary);
 			callback?.Invoke(r);
 		}
 	}

@@ -18,12 +18,12 @@ public class GameServer : IDisposable
 	readonly HttpListener listener = new HttpListener();
 	readonly List<Player> players = new List<Player>();
 	readonly Dictionary<string, object> settings;
-	public readonly string baseUrl;
+	readonly string baseUrl;
 	public string url { get { return baseUrl + "api/index.php"; } }
 
-	public GameServer(string settingsPath = null)
+	public GameServer()
 	{
-		settingsPath = settingsPath ?? Path.Combine(AppContext.BaseDirectory, "GameServer.json");
+		var settingsPath = Path.Combine(AppContext.BaseDirectory, "GameServer.json");
 		settings = (File.Exists(settingsPath) ? Facebook.MiniJSON.Json.Deserialize(File.ReadAllText(settingsPath)) : null) as Dictionary<string, object>
 			?? new Dictionary<string, object>();
 		var probe = new TcpListener(IPAddress.Loopback, 0);

@@ -7,15 +7,14 @@ using System.Linq;
 
 namespace UnityEngine.Purchasing
 {
-	public enum ProductType { Consumable, NonConsumable, Subscription }
-	public enum PurchaseProcessingResult { Complete, Pending }
-	public enum PurchaseFailureReason { PurchasingUnavailable, ExistingPurchasePending, ProductUnavailable, SignatureInvalid, UserCancelled, PaymentDeclined, DuplicateTransaction, Unknown }
-	public enum InitializationFailureReason { PurchasingUnavailable, NoProductsAvailable, AppNotKnown }
+	public enum ProductType { Consumable, NonConsumable }
+	public enum PurchaseProcessingResult { Complete }
+	public enum PurchaseFailureReason { PaymentDeclined }
+	public enum InitializationFailureReason { }
 
 	public interface IStoreListener
 	{
 		void OnInitialized(IStoreController controller, IExtensionProvider extensions);
-		void OnInitializeFailed(InitializationFailureReason error);
 		PurchaseProcessingResult ProcessPurchase(PurchaseEventArgs e);
 		void OnPurchaseFailed(Product product, PurchaseFailureReason reason);
 	}
@@ -28,7 +27,7 @@ namespace UnityEngine.Purchasing
 		void InitiatePurchase(Product product);
 	}
 
-	public class ProductDefinition { public string id, storeSpecificId; public ProductType type; }
+	public class ProductDefinition { public string id, storeSpecificId; }
 	public class ProductMetadata { public string localizedPriceString; }
 	public class Product
 	{
@@ -53,7 +52,7 @@ namespace UnityEngine.Purchasing
 		public static ConfigurationBuilder Instance(StandardPurchasingModule module) { return new ConfigurationBuilder(); }
 		public ConfigurationBuilder AddProduct(string id, ProductType type)
 		{
-			products.Add(new ProductDefinition { id = id, storeSpecificId = id, type = type });
+			products.Add(new ProductDefinition { id = id, storeSpecificId = id });
 			return this;
 		}
 	}
@@ -61,7 +60,6 @@ namespace UnityEngine.Purchasing
 	public static class UnityPurchasing
 	{
 		static Store store;
-		public static int purchaseAttempts;
 
 		class Store : IStoreController, IExtensionProvider
 		{
@@ -69,7 +67,6 @@ namespace UnityEngine.Purchasing
 			public ProductCollection products { get; } = new ProductCollection();
 			public void InitiatePurchase(Product product)
 			{
-				purchaseAttempts++;
 				Debug.Log("Store: purchase of " + product.definition.id + " not paid");
 				listener.OnPurchaseFailed(product, PurchaseFailureReason.PaymentDeclined);
 			}

@@ -1,32 +1,29 @@
-// Stand-in for the voxel plug-ins (PicaVoxel, VoxelMax): explosion calls run and are recorded;
-// nothing is drawn.
+// Stand-in for the voxel plug-ins (PicaVoxel, VoxelMax): the explosion calls run; nothing is
+// drawn.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
 
 namespace PicaVoxel
 {
-	public enum VoxelState : byte { Inactive, Active, Hidden }
+	public enum VoxelState : byte { Hidden }
 	public struct Voxel { public byte Value; public Color Color; public VoxelState State; }
 	public class Volume : MonoBehaviour
 	{
-		public int destructCount;
-		public void Destruct(float explosionForce, bool keepOriginal, int particleCount) { destructCount++; }
+		public void Destruct(float explosionForce, bool keepOriginal, int particleCount) { }
 	}
 	public class Batch : IDisposable
 	{
 		public readonly List<Voxel> Voxels = new List<Voxel>();
-		public readonly List<Vector3> WorldPositions = new List<Vector3>();
 		public Batch(Volume sourceVolume) { }
-		public void Add(Voxel voxel, int x, int y, int z, Vector3 worldPos) { Voxels.Add(voxel); WorldPositions.Add(worldPos); }
-		public void Dispose() { Voxels.Clear(); WorldPositions.Clear(); }
+		public void Add(Voxel voxel, int x, int y, int z, Vector3 worldPos) { Voxels.Add(voxel); }
+		public void Dispose() { Voxels.Clear(); }
 	}
 	public class VoxelParticleSystem : MonoBehaviour
 	{
 		public static VoxelParticleSystem Instance;
-		public int spawned;
 		void Awake() { Instance = this; }
-		public void SpawnBatch(Batch batch, Func<Vector3, Vector3> velocity, float size) { spawned += batch.Voxels.Count; }
+		public void SpawnBatch(Batch batch, Func<Vector3, Vector3> velocity, float size) { }
 	}
 }
 

@@ -1,5 +1,6 @@
 // Stand-in for Unity's engine: Time, Input (fed by the host), Screen, Application, PlayerPrefs
-// (kept in a file), Debug (to the console), SceneManager, Resources and the script attributes.
+// (kept in a file), Debug (to the console), SceneManager, Resources, the script attributes, and
+// the small types the scripts name: UnityException, Animator (hashes), ScriptableObject.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -10,7 +11,6 @@ namespace UnityEngine
 	public static class Time
 	{
 		public static float time { get; private set; }
-		public static float unscaledTime { get; private set; }
 		public static float deltaTime { get; internal set; }
 		public static float unscaledDeltaTime { get; private set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
@@ -18,17 +18,17 @@ namespace UnityEngine
 		public static int frameCount { get; private set; }
 		internal static void Advance(float dt)
 		{
-			unscaledDeltaTime = dt; unscaledTime += dt;
+			unscaledDeltaTime = dt;
 			deltaTime = dt * timeScale; time += deltaTime;
 			frameCount++;
 		}
-		internal static void Reset() { time = unscaledTime = deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; fixedDeltaTime = 0.02f; }
+		internal static void Reset() { time = deltaTime = unscaledDeltaTime = 0; timeScale = 1; frameCount = 0; fixedDeltaTime = 0.02f; }
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+	public enum TouchPhase { Began, Moved, Ended, Canceled }
 	public struct Touch
 	{
-		public Vector2 position, deltaPosition;
+		public Vector2 position;
 		public TouchPhase phase;
 	}
 
@@ -38,9 +38,8 @@ namespace UnityEngine
 		public class FrameInput
 		{
 			public List<Touch> touches = new List<Touch>();
-			public bool mouseDown, mouseUp, mouseHeld;
 			public Vector3 mousePosition;
-			public HashSet<string> buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>(), buttonsHeld = new HashSet<string>();
+			public HashSet<string> buttonsDown = new HashSet<string>(), buttonsUp = new HashSet<string>();
 			public Dictionary<string, float> axes = new Dictionary<string, float>();
 			public bool overUI;
 		}
@@ -56,7 +55,6 @@ namespace UnityEngine
 			current = queue.Count > 0 ? queue.Dequeue() : new FrameInput { mousePosition = lastMouse };
 			lastMouse = current.mousePosition;
 		}
-		internal static void EndFrame() { }
 		internal static void Reset() { queue.Clear(); current = new FrameInput(); lastMouse = Vector3.zero; }
 		internal static bool PointerOverUI { get { return current.overUI; } }
 
@@ -64,11 +62,12 @@ namespace UnityEngine
 		public static Touch[] touches { get { return current.touches.ToArray(); } }
 		public static Touch GetTouch(int i) { return current.touches[i]; }
 		public static Vector3 mousePosition { get { return current.mousePosition; } }
-		public static bool GetMouseButtonDown(int b) { return b == 0 && current.mouseDown; }
-		public static bool GetMouseButtonUp(int b) { return b == 0 && current.mouseUp; }
+		// the host feeds touches only: the mouse is never pressed
+		public static bool GetMouseButtonDown(int b) { return false; }
+		public static bool GetMouseButtonUp(int b) { return false; }
 		public static bool GetButtonDown(string n) { return current.buttonsDown.Contains(n); }
 		public static bool GetButtonUp(string n) { return current.buttonsUp.Contains(n); }
-		public static bool GetButton(string n) { return current.buttonsHeld.Contains(n) || current.buttonsDown.Contains(n); }
+		public static bool GetButton(string n) { return current.buttonsDown.Contains(n); }
 		public static float GetAxis(string n) { return current.axes.TryGetValue(n, out var v) ? v : 0; }
 	}
 
@@ -79,13 +78,12 @@ namespace UnityEngine
 		public static void SetResolution(int w, int h, bool fullscreen) { width = w; height = h; }
 	}
 
-	public enum RuntimePlatform { OSXEditor, OSXPlayer, WindowsPlayer, WindowsEditor, IPhonePlayer, Android, LinuxPlayer }
+	public enum RuntimePlatform { OSXPlayer, IPhonePlayer, Android }
 
 	public static class Application
 	{
 		public static string version { get; set; } = "1.0";
 		public static string bundleIdentifier { get; set; } = "com.example.towergame";
-		public static string identifier { get { return bundleIdentifier; } }
 		public static string productName { get; set; } = "Tower";
 		public static RuntimePlatform platform { get; set; } = RuntimePlatform.Android;
 		public static bool isShowingSplashScreen { get; set; }
@@ -99,7 +97,6 @@ namespace UnityEngine
 		}
 		public static readonly List<string> openedUrls = new List<string>();
 		public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
-		public static void Quit() { Host.Quit(); }
 	}
 
 	/// Kept in playerprefs.txt under persistentDataPath, written on every change.
@@ -131,10 +128,8 @@ namespace UnityEngine
 		}
 		static void Set(string k, string v) { Values[k] = v; Save(); }
 		public static void SetInt(string k, int v) { Set(k, "i" + v); }
-		public static void SetFloat(string k, float v) { Set(k, "f" + v.ToString("R", System.Globalization.CultureInfo.InvariantCulture)); }
 		public static void SetString(string k, string v) { Set(k, "s" + v); }
 		public static int GetInt(string k, int d = 0) { return Values.TryGetValue(k, out var v) && v[0] == 'i' ? int.Parse(v.Substring(1)) : d; }
-		public static float GetFloat(string k, float d = 0) { return Values.TryGetValue(k, out var v) && v[0] == 'f' ? float.Parse(v.Substring(1), System.Globalization.CultureInfo.InvariantCulture) : d; }
 		public static string GetString(string k, string d = "") { return Values.TryGetValue(k, out var v) && v[0] == 's' ? v.Substring(1) : d; }
 		public static bool HasKey(string k) { return Values.ContainsKey(k); }
 		public static void DeleteKey(string k) { if (Values.Remove(k)) Save(); }
@@ -147,7 +142,6 @@ namespace UnityEngine
 		public static bool echo = true;
 		static void Write(string s) { lines.Add(s); if (echo) Console.WriteLine(s); }
 		public static void Log(object m) { Write(m?.ToString() ?? "Null"); }
-		public static void Log(object m, Object context) { Log(m); }
 		public static void LogError(object m) { Host.Errors.Add(m?.ToString()); Write("Error: " + m); }
 		public static void LogException(Exception e) { Host.Errors.Add(e.ToString()); Write("Exception: " + e); }
 	}
@@ -159,10 +153,7 @@ namespace UnityEngine
 		public static int StringToHash(string name) { return name.GetHashCode(); }
 	}
 
-	public class ScriptableObject : Object
-	{
-		public static T CreateInstance<T>() where T : ScriptableObject, new() { return new T(); }
-	}
+	public class ScriptableObject : Object { }
 
 	/// Loads image files found below a Resources folder (next to the running program) as sprites.
 	public static class Resources
@@ -180,8 +171,6 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-	[AttributeUsage(AttributeTargets.Field)] public class TooltipAttribute : Attribute { public TooltipAttribute(string t) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class ExecuteInEditMode : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
 	[AttributeUsage(AttributeTargets.Class)] public class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
@@ -202,6 +191,5 @@ namespace UnityEngine.SceneManagement
 		/// Rebuilds the scene from the start's composition at the end of the frame; objects kept
 		/// with DontDestroyOnLoad stay.
 		public static void LoadScene(int index) { Host.RequestSceneLoad(); }
-		public static void LoadScene(string name) { Host.RequestSceneLoad(); }
 	}
 }

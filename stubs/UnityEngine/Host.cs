@@ -99,7 +99,7 @@ namespace UnityEngine
 			if (!mb.onEnableCalled) return;
 			mb.onEnableCalled = false;
 			Messages.Call(mb, "OnDisable");
-			if (!mb.gameObject.activeInHierarchy) StopCoroutines(mb, null);
+			if (!mb.gameObject.activeInHierarchy) StopCoroutines(mb);
 		}
 
 		internal static void ActivationChanged(GameObject go, bool wasActive)
@@ -140,7 +140,7 @@ namespace UnityEngine
 				{
 					DisableBehaviour(mb);
 					if (mb.awoken) Messages.Call(mb, "OnDestroy");
-					StopCoroutines(mb, null);
+					StopCoroutines(mb);
 				}
 				c.destroyed = true;
 				c.gameObject.components.Remove(c);
@@ -153,7 +153,7 @@ namespace UnityEngine
 			foreach (var mb in Behaviours(go))
 			{
 				if (mb.awoken) Messages.Call(mb, "OnDestroy");
-				StopCoroutines(mb, null);
+				StopCoroutines(mb);
 			}
 			foreach (var c in go.components) c.destroyed = true;
 			go.destroyed = true;
@@ -166,7 +166,6 @@ namespace UnityEngine
 			invokes.Add(new InvokeEntry { mb = mb, method = method, at = Time.time + time, rate = rate });
 		}
 		internal static void CancelInvoke(MonoBehaviour mb, string method) { invokes.RemoveAll(i => i.mb == (object)mb && (method == null || i.method == method)); }
-		internal static bool IsInvoking(MonoBehaviour mb, string method) { return invokes.Any(i => i.mb == (object)mb && i.method == method); }
 
 		internal static Coroutine StartCoroutine(MonoBehaviour mb, IEnumerator e)
 		{
@@ -176,9 +175,9 @@ namespace UnityEngine
 			Advance(r);
 			return r.handle;
 		}
-		internal static void StopCoroutines(MonoBehaviour mb, Coroutine c)
+		internal static void StopCoroutines(MonoBehaviour mb)
 		{
-			foreach (var r in routines.Where(r => r.mb == (object)mb && (c == null || r.handle == c)).ToArray())
+			foreach (var r in routines.Where(r => r.mb == (object)mb).ToArray())
 			{ r.handle.done = true; routines.Remove(r); }
 		}
 
@@ -244,7 +243,6 @@ namespace UnityEngine
 			Each("LateUpdate", mb => mb.started);
 			foreach (var d in pendingDestroy.ToArray())
 				if (d.at <= Time.time) { pendingDestroy.Remove(d); DestroyNow(d.o); }
-			Input.EndFrame();
 			if (sceneLoadPending) DoLoadScene();
 		}
 

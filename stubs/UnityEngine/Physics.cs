@@ -7,13 +7,12 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum ForceMode { Force, Acceleration, Impulse, VelocityChange }
-	public enum QueryTriggerInteraction { UseGlobal, Ignore, Collide }
+	public enum ForceMode { Impulse, VelocityChange }
+	public enum QueryTriggerInteraction { UseGlobal, Ignore }
 	[Flags]
 	public enum RigidbodyConstraints
 	{
-		None = 0, FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotationX = 16, FreezeRotationY = 32, FreezeRotationZ = 64,
-		FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
+		FreezePositionX = 2, FreezePositionY = 4, FreezePositionZ = 8, FreezeRotation = 112, FreezeAll = 126
 	}
 
 	public class Rigidbody : Component
@@ -27,16 +26,9 @@ namespace UnityEngine
 		public void MovePosition(Vector3 p) { transform.position = p; }
 		/// Forces wait for the next physics step, as in the engine: setting velocity before it keeps them.
 		internal Vector3 pendingVelocity;
-		public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
+		public void AddForce(Vector3 f, ForceMode mode)
 		{
-			if (isKinematic) return;
-			switch (mode)
-			{
-				case ForceMode.Impulse: pendingVelocity += f / mass; break;
-				case ForceMode.VelocityChange: pendingVelocity += f; break;
-				case ForceMode.Acceleration: pendingVelocity += f * Time.fixedDeltaTime; break;
-				default: pendingVelocity += f / mass * Time.fixedDeltaTime; break;
-			}
+			if (!isKinematic) pendingVelocity += mode == ForceMode.Impulse ? f / mass : f;
 		}
 	}
 
@@ -83,7 +75,7 @@ namespace UnityEngine
 
 	public struct ContactPoint
 	{
-		public Vector3 point, normal;
+		public Vector3 point;
 		public Collider thisCollider, otherCollider;
 	}
 	public class Collision
@@ -91,16 +83,11 @@ namespace UnityEngine
 		public Collider collider;
 		public Rigidbody rigidbody;
 		public ContactPoint[] contacts;
-		public Vector3 relativeVelocity;
 		public GameObject gameObject { get { return rigidbody ? rigidbody.gameObject : collider.gameObject; } }
-		public Transform transform { get { return gameObject.transform; } }
 	}
 	public struct RaycastHit
 	{
 		public Collider collider;
-		public Vector3 point;
-		public float distance;
-		public Transform transform { get { return collider ? collider.transform : null; } }
 	}
 
 	public static class Physics
@@ -142,7 +129,7 @@ namespace UnityEngine
 				if (c.bounds.IntersectRay(ray, out float dist) && dist <= maxDistance && dist < best)
 				{
 					best = dist;
-					hit = new RaycastHit { collider = c, distance = dist, point = ray.GetPoint(dist) };
+					hit = new RaycastHit { collider = c };
 				}
 			}
 			return hit.collider != null;
@@ -248,8 +235,7 @@ namespace UnityEngine
 			return new Collision
 			{
 				collider = other, rigidbody = other.attachedRigidbody,
-				contacts = new[] { new ContactPoint { point = point, thisCollider = self, otherCollider = other, normal = (self.bounds.center - other.bounds.center).normalized } },
-				relativeVelocity = (self.attachedRigidbody ? self.attachedRigidbody.velocity : Vector3.zero) - (other.attachedRigidbody ? other.attachedRigidbody.velocity : Vector3.zero)
+				contacts = new[] { new ContactPoint { point = point, thisCollider = self, otherCollider = other } }
 			};
 		}
 		static void Enter(Collider a, Collider b)

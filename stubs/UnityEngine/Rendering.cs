@@ -17,37 +17,28 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		readonly Dictionary<int, object> props = new Dictionary<int, object>();
-		readonly HashSet<string> keywords = new HashSet<string>();
 		public Shader shader;
 		public Texture mainTexture;
 		public Color color = Color.white;
 		public Material(Shader s) { shader = s; }
 		public Material(Material m) { shader = m.shader; mainTexture = m.mainTexture; color = m.color; foreach (var p in m.props) props[p.Key] = p.Value; }
 		public void SetFloat(string n, float v) { props[Shader.PropertyToID(n)] = v; }
-		public void SetFloat(int id, float v) { props[id] = v; }
 		public float GetFloat(string n) { return props.TryGetValue(Shader.PropertyToID(n), out var v) ? (float)v : 0; }
-		public float GetFloat(int id) { return props.TryGetValue(id, out var v) ? (float)v : 0; }
-		public void SetColor(string n, Color c) { props[Shader.PropertyToID(n)] = c; }
 		public void SetColor(int id, Color c) { props[id] = c; }
-		public Color GetColor(string n) { return props.TryGetValue(Shader.PropertyToID(n), out var v) ? (Color)v : Color.clear; }
-		public Color GetColor(int id) { return props.TryGetValue(id, out var v) ? (Color)v : Color.clear; }
-		public void SetVector(string n, Vector4 v) { props[Shader.PropertyToID(n)] = v; }
 		public void SetVector(int id, Vector4 v) { props[id] = v; }
-		public void EnableKeyword(string k) { keywords.Add(k); }
-		public void DisableKeyword(string k) { keywords.Remove(k); }
+		public void EnableKeyword(string k) { }
+		public void DisableKeyword(string k) { }
 	}
 
 	public class Renderer : Component
 	{
 		[HostState] public Material sharedMaterial = new Material((Shader)null);
 		Material instance;
-		[HostState] public bool enabled = true;
 		public Material material
 		{
 			get { if (instance == null) { instance = new Material(sharedMaterial); } return instance; }
 			set { instance = value; }
 		}
-		public Bounds bounds { get { return new Bounds(transform.position, transform.lossyScale); } }
 	}
 	public class MeshRenderer : Renderer { }
 	public class SpriteRenderer : Renderer
@@ -57,8 +48,8 @@ namespace UnityEngine
 	}
 	public class MeshFilter : Component { }
 
-	public enum TextureFormat { RGB24, ARGB32, RGBA32 }
-	public enum RenderTextureFormat { ARGB32, Default }
+	public enum TextureFormat { RGB24 }
+	public enum RenderTextureFormat { ARGB32 }
 	public class Texture : Object
 	{
 		public virtual int width { get; set; }
@@ -117,21 +108,18 @@ namespace UnityEngine
 	public class Sprite : Object
 	{
 		public Texture2D texture;
-		public Rect rect;
 		internal static Sprite FromFile(string path)
 		{
 			var t = new Texture2D(0, 0);
 			t.LoadImage(File.ReadAllBytes(path));
-			return new Sprite { name = Path.GetFileNameWithoutExtension(path), texture = t, rect = new Rect(0, 0, t.width, t.height) };
+			return new Sprite { name = Path.GetFileNameWithoutExtension(path), texture = t };
 		}
 	}
 
 	public class Camera : Behaviour
 	{
-		[HostState] public bool orthographic = true;
 		[HostState] public float orthographicSize = 5;
 		public RenderTexture targetTexture;
-		public float aspect { get { return (float)Screen.width / Screen.height; } }
 		public static Camera main
 		{
 			get
@@ -164,22 +152,15 @@ namespace UnityEngine
 		[HostState] public AudioClip clip;
 		[HostState] public Audio.AudioMixerGroup outputAudioMixerGroup;
 		public bool isPlaying { get; private set; }
-		public readonly List<AudioClip> oneShots = new List<AudioClip>();
 		public int playCount { get; private set; }
 		public void Play() { isPlaying = true; playCount++; }
 		public void Stop() { isPlaying = false; }
-		public void PlayOneShot(AudioClip c) { oneShots.Add(c); playCount++; }
-		public void PlayOneShot(AudioClip c, float volumeScale) { PlayOneShot(c); }
+		public void PlayOneShot(AudioClip c) { playCount++; }
 	}
 
 	public class ParticleSystem : Component
 	{
-		public bool isPlaying { get; private set; }
-		public void Play() { isPlaying = true; }
-		public void Play(bool withChildren) { isPlaying = true; }
-		public void Stop() { isPlaying = false; }
-		public void Stop(bool withChildren) { isPlaying = false; }
-		public void Clear() { }
+		public void Play() { }
 	}
 }
 

@@ -42,8 +42,6 @@ namespace UnityEngine.Events
 	}
 	[Serializable] public class UnityEvent<T0> : UnityEventBase
 	{
-		public void AddListener(UnityAction<T0> a) { listeners.Add(a); }
-		public void RemoveListener(UnityAction<T0> a) { listeners.Remove(a); }
 		public void Invoke(T0 a) { Call(a); }
 	}
 	[Serializable] public class UnityEvent<T0, T1> : UnityEventBase
@@ -56,14 +54,11 @@ namespace UnityEngine.Events
 
 namespace UnityEngine.EventSystems
 {
-	public class BaseEventData { }
-	public class PointerEventData : BaseEventData
+	public class PointerEventData
 	{
-		public Vector2 position, pressPosition, delta;
+		public Vector2 position, pressPosition;
 		public PointerEventData(EventSystem es) { }
 	}
-	public interface IEventSystemHandler { }
-	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
 	public class UIBehaviour : MonoBehaviour { }
 	public class EventSystem : UIBehaviour
 	{
@@ -75,7 +70,6 @@ namespace UnityEngine.EventSystems
 		}
 		/// True when the host says the pointer is over a UI element this frame.
 		public bool IsPointerOverGameObject() { return Input.PointerOverUI; }
-		public bool IsPointerOverGameObject(int pointerId) { return Input.PointerOverUI; }
 	}
 }
 
@@ -85,7 +79,6 @@ namespace UnityEngine.UI
 	{
 		[HostState] public Color m_Color = Color.white;
 		public virtual Color color { get { return m_Color; } set { m_Color = value; } }
-		[HostState] public Material material;
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 	}
 	public class MaskableGraphic : Graphic { }
@@ -102,7 +95,6 @@ namespace UnityEngine.UI
 	{
 		[HostState] public string m_Text = "";
 		public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-		[HostState] public int fontSize = 14;
 	}
 
 	public class Selectable : UIBehaviour
@@ -112,7 +104,7 @@ namespace UnityEngine.UI
 		[HostState] public Graphic targetGraphic;
 		public bool IsInteractable() { return m_Interactable && enabled; }
 	}
-	public class Button : Selectable, IPointerClickHandler
+	public class Button : Selectable
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		[HostState] public ButtonClickedEvent m_OnClick = new ButtonClickedEvent();
@@ -131,9 +123,8 @@ namespace UnityEngine.UI
 		[HostState] public ToggleEvent onValueChanged = new ToggleEvent();
 		[HostState] public bool m_IsOn;
 		public bool isOn { get { return m_IsOn; } set { if (m_IsOn == value) return; m_IsOn = value; onValueChanged.Invoke(value); } }
-		public void OnPointerClick(PointerEventData e) { if (isActiveAndEnabled && IsInteractable()) isOn = !isOn; }
 	}
-	public class Scrollbar : Selectable { [HostState] public float value, size = 1; }
+	public class Scrollbar : Selectable { }
 	public class ScrollRect : UIBehaviour
 	{
 		[HostState] public RectTransform content;

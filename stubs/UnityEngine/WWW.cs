@@ -1,5 +1,6 @@
 // Stand-in for Unity's WWW and WWWForm: a real HTTP request (POST with a form, or GET), awaited
-// by coroutines (the frame waits for the answer); texture reads the size of a PNG answer.
+// by coroutines (the frame waits for the answer); texture reads the size of a PNG answer. Also
+// UnityEngine.SocialPlatforms.Range, the range of rows the leaderboard tables use.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
@@ -14,18 +15,16 @@ namespace UnityEngine
 		public void AddField(string name, int value) { AddField(name, value.ToString()); }
 	}
 
-	public class WWW : CustomYieldInstruction, IDisposable
+	public class WWW : CustomYieldInstruction
 	{
 		static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
 		readonly Task task;
 		byte[] data;
 		string err;
-		public string url { get; private set; }
 
 		public WWW(string url) : this(url, null) { }
 		public WWW(string url, WWWForm form)
 		{
-			this.url = url;
 			task = Fetch(url, form);
 		}
 		async Task Fetch(string url, WWWForm form)
@@ -48,7 +47,6 @@ namespace UnityEngine
 		{
 			get { var t = new Texture2D(8, 8); t.LoadImage(bytes); return t; }
 		}
-		public void Dispose() { }
 	}
 }
 
