@@ -53,7 +53,7 @@ public static class Commands
 	/// Presses the active button of that name; false when none is showing.
 	public static bool Click(string name)
 	{
-		var button = AllActive<Button>().FirstOrDefault(b => b.name == name && b.IsInteractable());
+		var button = UnityEngine.Object.FindObjectsOfType<Button>().FirstOrDefault(b => b.name == name && b.IsInteractable());
 		if (button == null) return false;
 		button.OnPointerClick(new PointerEventData(EventSystem.current));
 		RunQueued();
@@ -79,11 +79,6 @@ public static class Commands
 
 	public static void Wait(float seconds) { Host.Run(seconds, FrameTime); }
 
-	static IEnumerable<T> AllActive<T>() where T : Component
-	{
-		return UnityEngine.Object.FindObjectsOfType<T>();
-	}
-
 	/// The current state, the active labels with their text, the active buttons and the log lines
 	/// since the last print.
 	public static string Screen_()
@@ -93,10 +88,10 @@ public static class Commands
 		var lines = new List<string> { "[" + (state ? state.name : "-") + "]" + (Time.timeScale == 0 ? " (paused)" : "") };
 		// a button's title (its label named Text) is printed under the button's name
 		string Name(Graphic g) { return g.name == "Text" && g.transform.parent.GetComponent<Button>() ? g.transform.parent.name : g.name; }
-		var labels = AllActive<Graphic>().Where(g => !(g is TextMeshPro)).Select(g => g is TMP_Text t ? (Name(g), t.text) : g is Text x ? (Name(g), x.text) : (null, null))
+		var labels = UnityEngine.Object.FindObjectsOfType<Graphic>().Where(g => !(g is TextMeshPro)).Select(g => g is TMP_Text t ? (Name(g), t.text) : g is Text x ? (Name(g), x.text) : (null, null))
 			.Where(p => p.Item1 != null && p.Item2 != "").Select(p => p.Item1 + ": " + p.Item2.Replace("\n", " "));
 		lines.Add("  " + string.Join(" | ", labels));
-		var buttons = AllActive<Button>().Where(b => b.enabled && b.IsInteractable()).Select(b => b.name).Distinct();
+		var buttons = UnityEngine.Object.FindObjectsOfType<Button>().Where(b => b.enabled && b.IsInteractable()).Select(b => b.name).Distinct();
 		lines.Add("  buttons: " + string.Join(" ", buttons));
 		foreach (var l in Debug.lines) lines.Add("  > " + l);
 		Debug.lines.Clear();

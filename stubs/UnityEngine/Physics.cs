@@ -102,11 +102,16 @@ namespace UnityEngine
 			if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); } else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
 		}
 
-		static List<Collider> LiveColliders()
+		/// The enabled colliders of active objects; bodies, when given, gets their active bodies in the same pass.
+		static List<Collider> LiveColliders(List<Rigidbody> bodies = null)
 		{
 			var list = new List<Collider>();
 			foreach (var go in Host.AllObjects())
-				if (go.activeInHierarchy) foreach (var c in go.GetComponents<Collider>()) if (c.enabled) list.Add(c);
+				if (go.activeInHierarchy)
+				{
+					foreach (var c in go.GetComponents<Collider>()) if (c.enabled) list.Add(c);
+					bodies?.AddRange(go.GetComponents<Rigidbody>());
+				}
 			return list;
 		}
 
@@ -153,9 +158,9 @@ namespace UnityEngine
 		/// One fixed step: move the non-kinematic bodies, then send the enter and exit messages.
 		internal static void Step(float dt)
 		{
-			var colliders = LiveColliders();
 			// every active body moves, with or without live colliders
-			var bodies = Host.AllObjects().Where(go => go.activeInHierarchy).SelectMany(go => go.GetComponents<Rigidbody>()).ToList();
+			var bodies = new List<Rigidbody>();
+			var colliders = LiveColliders(bodies);
 			foreach (var body in bodies)
 			{
 				var pending = body.pendingVelocity;
