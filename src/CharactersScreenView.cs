@@ -116,12 +116,12 @@ public class CharactersScreenView : ScreenView {
             characters.RemoveAt(0);
             characters.Add(container);
 
-            // The recycled container comes back as the new right slot and gets the skin after the
-            // centre.
+            // The recycled container comes back as the new right slot, placed off-screen to the
+            // right, and gets the skin after the centre.
             RemoveChildrens(characters[2]);
             AddSkinToContainer(_skins[2], characters[2]);
 
-            LeanTween.moveLocalX(container.gameObject, -4f, move_duration);
+            container.localPosition = new Vector3(4f, 0f, 0f);
             for (int i = 0; i < 3; i++) {
                 LeanTween.moveLocalX(characters[i].gameObject, (i - 1) * 2f, move_duration);
             }

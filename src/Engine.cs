@@ -14,6 +14,8 @@ public class Engine : MonoBehaviour
     /// </summary>
     void Awake()
     {
+        inst = this;
+
         if(Screen.width > 800)
         {
             SpriteResolver.scaleFactor = 2;

@@ -136,20 +136,20 @@ public class FloorsGenerator : MonoBehaviour
 		textMesh.color = _themeManager.CurrentTheme.floorNumberTextColor;
 
 		if (floor.StairsAtTheRight()) {
-			// Longer numbers need a different x offset; the offset depends on the digit count and
-			// which side the stairs are on.
-			if (floor_index > 999) {
+			// Longer numbers need a different x offset; the offset depends on the digit count of
+			// the shown number (index + 1) and which side the stairs are on.
+			if (floor_index >= 999) {
 				number.transform.localPosition = new Vector3(-4.18f, number.transform.localPosition.y, number.transform.localPosition.z);
-			} else if (floor_index > 99) {
+			} else if (floor_index >= 99) {
 				number.transform.localPosition = new Vector3(-4.66f, number.transform.localPosition.y, number.transform.localPosition.z);
 			} else {
 				number.transform.localPosition = new Vector3(-4.7f, number.transform.localPosition.y, number.transform.localPosition.z);
 			}
 
 		} else {
-			if (floor_index > 999) {
+			if (floor_index >= 999) {
 				number.transform.localPosition = new Vector3(4.83f, number.transform.localPosition.y, number.transform.localPosition.z);
-			} else if (floor_index > 99) {
+			} else if (floor_index >= 99) {
 				number.transform.localPosition = new Vector3(5.21f, number.transform.localPosition.y, number.transform.localPosition.z);
 			} else {
 				number.transform.localPosition = new Vector3(5.31f, number.transform.localPosition.y, number.transform.localPosition.z);

@@ -13,8 +13,8 @@ public class FlyingBlock : MonoBehaviour
 
     // Use this for initialization
     void Start () {
-        // Integer range gives -1, 0 or 1, so some blocks never move.
-        _direction = Random.Range(-1, 2);
+        // Integer range gives 0 or 1, mapped to -1 or 1.
+        _direction = Random.Range(0, 2) * 2 - 1;
         _speed = minSpeed + (maxSpeed-minSpeed)*Random.value;
         _pivot = transform.GetChild(0);
     }

@@ -684,7 +684,10 @@ public class GameController : MonoBehaviour {
 		UIController ui_controller = GameObject.Find("UIController").GetComponent<UIController>();
 		RectTransform score_parent = ui_controller.scoreTextMesh.transform.parent.GetComponent<RectTransform>();
 		// Only children that were active get hidden here, so re-enabling this list restores the
-		// earlier HUD state exactly; score, highscore and logo are then shown for the capture.
+		// earlier HUD state; score, highscore and logo are then shown for the capture, and score
+		// and highscore get their own earlier state back.
+		bool score_shown = ui_controller.scoreTextMesh.gameObject.activeSelf;
+		bool highscore_shown = ui_controller.highscoreTextMesh.gameObject.activeSelf;
 		List<GameObject> hided_gameobjects = new List<GameObject>();
 		foreach (RectTransform ch in score_parent) {
 			if (ch.gameObject.activeSelf) {
@@ -709,6 +712,8 @@ public class GameController : MonoBehaviour {
 		screenshot.ReadPixels(read_rect, 0, 0);
 
 		ui_controller.screenshotLogo.SetActive(false);
+		ui_controller.scoreTextMesh.gameObject.SetActive(score_shown);
+		ui_controller.highscoreTextMesh.gameObject.SetActive(highscore_shown);
 		foreach (GameObject go in hided_gameobjects) {
 			go.SetActive(true);
 		}

@@ -74,7 +74,7 @@ public class Invincibility : MonoBehaviour {
 	void TweenToColor(float time, int loops) {
 		_targetRenderer.material.EnableKeyword("_EMISSION");
 
-		var action = LeanTween.value (gameObject, UpdateColorCallback, Color.black, Color.white, tweenTime);
+		var action = LeanTween.value (gameObject, UpdateColorCallback, Color.black, Color.white, time);
 		action.setEase (LeanTweenType.linear);
 		action.setLoopPingPong (loops);
 		action.setOnComplete (TweenCompleted);

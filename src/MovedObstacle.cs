@@ -41,8 +41,7 @@ public class MovedObstacle : MonoBehaviour, IRecyclable {
 		_cirlceLength = 2 * Mathf.PI * _sphereCollider.radius;
 		_halfWidth = _sphereCollider.radius;
 
-		// Only this path sets _floor. The fall check below reads it whenever a FallingObject is
-		// present.
+		// Only this path sets _floor; without one the fall check below is skipped.
 		if (fallOnStairs) {
 			Tower tower = GameObject.Find ("Tower").GetComponent<Tower> (); 
 			_floor = tower.topFloor;
@@ -54,7 +53,7 @@ public class MovedObstacle : MonoBehaviour, IRecyclable {
 
 	void FixedUpdate() {
 		// start falling calculation
-		if (_fallingComponent) {
+		if (_fallingComponent && _floor) {
 			if (!_fallingComponent.isFalling) {
 				// Falls once the bottom of the sphere is 0.7 below the tracked floor.
 				if (_body.position.y + _halfWidth < _floor.transform.position.y - 0.7f) {
@@ -101,7 +100,8 @@ public class MovedObstacle : MonoBehaviour, IRecyclable {
 		if (_fallingComponent && !_fallingComponent.isFalling) {
 			_fallingComponent.StartFalling ();
 			// Tracks the floor below, so the next check compares against it.
-			_floor = _floor.previous;
+			if (_floor)
+				_floor = _floor.previous;
 		}
 	}
 

@@ -88,7 +88,8 @@ public class Shield : MonoBehaviour
 		// With CollisionEnter off, hits must be pushed in by calling OnHit from script.
 		if(CollisionEnter)
         {
-			// For each collision, take each contact and push shield mask accordingly
+			// The first contact pushes the shield mask (ReactSpeed holds back the rest) and catches
+			// or breaks the object once.
 			foreach (ContactPoint contact in collisionInfo.contacts)
             {
 				OnHit (contact.point, 1f);
@@ -114,6 +115,7 @@ public class Shield : MonoBehaviour
                         TTTUtils.DestroyAndTryToExplode(otherObject);
                     }
                 }
+                break;
 			}
 		}
 	}

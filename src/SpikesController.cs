@@ -23,17 +23,19 @@ public class SpikesController : MonoBehaviour, IRecyclable
         _scaler.transform.localPosition = 
             new Vector3(_spikes.transform.localPosition.x, defaultScalerY, _spikes.transform.localPosition.z);
         _scaler.transform.localScale = defaultScale;
+        _collider.enabled = false;
         Invoke("MoveUpAfterDelay", Random.Range(0.0f, 1f));
     }
 
     /// <summary>
     /// Tweens are cancelled on both objects because delayed calls live on gameObject and movement
-    /// lives on the scaler.
+    /// lives on the scaler; a start still pending from Restart is cancelled too.
     /// </summary>
     void IRecyclable.Shutdown()
     {
         LeanTween.cancel(_scaler, false);
         LeanTween.cancel(gameObject, false);
+        CancelInvoke("MoveUpAfterDelay");
     }
 
 

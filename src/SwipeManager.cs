@@ -10,7 +10,7 @@ public class SwipeManager : MonoBehaviour
     private float _startTime;
 
 	/// <summary>
-	/// Static and set for one frame only; frames with no input reset it to None.
+	/// Static and set for one frame only; frames with no swipe end reset it to None.
 	/// </summary>
 	public static Swipe SwipeDirection;
 
@@ -19,6 +19,7 @@ public class SwipeManager : MonoBehaviour
 		// Touch input takes priority, and mouse input is only read when no finger is down.
 		if (Input.touchCount > 0)
         {
+            SwipeDirection = Swipe.None;
             foreach (Touch touch in Input.touches)
             {
                 switch (touch.phase)

@@ -66,7 +66,7 @@ public class TimeBlock : MonoBehaviour, IRecyclable
 
 		// Ten shake steps of fallingDelay/10, e.g. 0.05 s each at the default delay.
 		var ld = LeanTween.moveLocalZ(
-            gameObject, transform.localPosition.y - 0.1f, fallingDelay / count);
+            gameObject, transform.localPosition.z - 0.1f, fallingDelay / count);
 
         ld.setEase(LeanTweenType.linear);
 		ld.setLoopPingPong(4);

@@ -71,6 +71,7 @@ public class Tower : MonoBehaviour
         }
 
         // generate top floors
+        _topFloorIndex = floorCount;
         for (; floorCount < minFloorsCount; floorCount++)
             GenerateNextFloor();
 
@@ -153,8 +154,7 @@ public class Tower : MonoBehaviour
     // generate floor with next index
     void GenerateNextFloor()
     {
-        // _topFloorIndex starts at 0 and only grows, so a scene that already holds floors gets
-        // generated indices that restart from 0.
+        // _topFloorIndex follows the floors already in the scene and only grows.
         Floor newFloor = _floorsGenerator.CreateFloorWithIndex(_topFloorIndex);
 
         _topFloorIndex++;

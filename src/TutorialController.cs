@@ -308,6 +308,9 @@ public class TutorialController : MonoBehaviour
 		_tutorialVisible = true;
 
 		Deactivate();
+		// A swipe tutorial leaves the cursor moved and faded out.
+		handCursor.transform.localPosition = Vector3.zero;
+		HandCursorAlphaUpdate(1f);
 		handCursor.SetActive(true);
 		// Example: effectTime 3 gives 15 sparks, one every 0.2 s.
 		LeanTween.delayedCall(gameObject, 0.2f, TapSparks).setRepeat((int)(effectTime / 0.2f));

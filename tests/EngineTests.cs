@@ -138,6 +138,18 @@ public class EngineTests
 		Touch(TouchPhase.Began, 100, 100); Touch(TouchPhase.Ended, 100, 96);     // too short
 		Host.Frame(); Host.Frame();
 		Assert.Equal(Swipe.None, SwipeManager.SwipeDirection);
+
+		// a swipe ends while another finger stays down: it is reported once
+		Touch(TouchPhase.Began, 100, 100);
+		var two = new Input.FrameInput();
+		two.touches.Add(new Touch { phase = TouchPhase.Ended, position = new Vector2(100, 200) });
+		two.touches.Add(new Touch { phase = TouchPhase.Moved, position = new Vector2(300, 300) });
+		Input.Feed(two);
+		Touch(TouchPhase.Moved, 300, 300);
+		Host.Frame(); Host.Frame();
+		Assert.Equal(Swipe.Up, SwipeManager.SwipeDirection);
+		Host.Frame();
+		Assert.Equal(Swipe.None, SwipeManager.SwipeDirection);
 	}
 
 	[Fact]

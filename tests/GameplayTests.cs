@@ -112,6 +112,9 @@ public class GameplayTests
 		var player = Play(() => PlayerPrefs.SetInt("double_coins", 1));
 		var powerups = Scene.Get<ObstacleFactory>("PowerupFactory").prefabs.Select(p => p.obstacle).ToArray();
 		GameObject Powerup(string tag) { return powerups.First(p => p.HasTag(tag)); }
+		var tutorial = Object.FindObjectOfType<TutorialController>();
+		tutorial.ShowSwipeSidewayIfNecessary(1);
+		Commands.Wait(3.1f);
 		Place(Theme.coinPrefab, player, 1);
 		Place(Powerup("LifePowerup"), player, 2);
 		Place(Powerup("ShieldPowerup"), player, 3);
@@ -122,6 +125,9 @@ public class GameplayTests
 		Assert.Equal(2, player.lives);
 		Steps(1);
 		Assert.True(player.shield.gameObject.activeSelf);
+		// the shield hint's cursor is shown in place after the swipe hint faded and moved it
+		Assert.Equal(1f, tutorial.handCursor.GetComponent<SpriteRenderer>().color.a);
+		Assert.Equal(Vector3.zero, tutorial.handCursor.transform.localPosition);
 		Steps(1);
 		Commands.Wait(1);
 		Assert.InRange(player.coins, 2 + 20, 2 + 28);
@@ -326,6 +332,10 @@ public class GameplayTests
 		Assert.False(spikesCollider.enabled);
 		Commands.Wait(2);
 		Assert.True(spikesCollider.enabled);
+		// recycled while up, the spikes come back down and harmless
+		ObjectPool.Destroy(spikes.gameObject);
+		Assert.Same(spikes.gameObject, Place(Theme.floorSpikeBlockPrefab, player, 4));
+		Assert.False(spikesCollider.enabled);
 
 		var next = player.currentFloor.next;
 		var enemy = ObjectPool.Create(Theme.enemyFactory.prefabs[0].obstacle);
