@@ -82,6 +82,11 @@ public class AdManager : MonoBehaviour
 			return;
 		}
 		
+		// The previous ad, shown or failed, is released before its replacement is made.
+		if (_interstitial != null)
+		{
+			_interstitial.Destroy();
+		}
 		_interstitial = new InterstitialAd(adUnitId);
 
 		// Create an empty ad request

@@ -360,8 +360,8 @@ public class DetailsScreenView : ScreenView, Prinovio.ITableViewDataSource
             engine.gameController.onFriendsLeaderboardReceiveSuccess.RemoveListener(onFriendsLeaderboardReceiveSuccess);
             engine.gameController.onFriendsLeaderboardReceiveFailed.RemoveListener(onFriendsLeaderboardReceiveFailed);
 
-            // The authorization listener is added only on the Facebook button click, and removed
-            // only here.
+            // The authorization listener is added on the Facebook button click and removed when
+            // authorization completes, or here.
             engine.gameController.onAuthorizationComplete.RemoveListener(onAuthorizationComplete);
             engine.gameController.onAvatarLoaded.RemoveListener(OnAvatarLoaded);
         }
@@ -375,6 +375,8 @@ public class DetailsScreenView : ScreenView, Prinovio.ITableViewDataSource
     void onAuthorizationComplete()
     {
         GameObject.Find("UIController").GetComponent<UIController>().HideLoadingPanel();
+        // One-shot listener: a later click adds it again, so it never runs twice.
+        Engine.inst.gameController.onAuthorizationComplete.RemoveListener(onAuthorizationComplete);
 
         if (Engine.inst.gameController.IsLoggedWithFacebook)
         {
@@ -513,8 +515,10 @@ public class DetailsScreenView : ScreenView, Prinovio.ITableViewDataSource
             Debug.Log("Share screenshot");
             NativeShare.Share("My score in Tap The Tower is " + player.score + "!", Application.persistentDataPath + "/tap_the_tower.png", "http://towergame.example/", string.Empty);
         }
-        catch (Exception)
-        { }
+        catch (Exception e)
+        {
+            Debug.LogException(e);
+        }
     }
 
     public void OnDoubleCoinsButtonClick()

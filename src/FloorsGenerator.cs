@@ -108,9 +108,9 @@ public class FloorsGenerator : MonoBehaviour
 	void OnApplicationQuit()
 	{
 		var renderer1 = _themeManager.themes[0].floorBlockPrefab.GetComponentInChildren<MeshRenderer>();
-		// Writes the current theme texture into the shared material of the first theme's block
-		// prefab at quit.
-		renderer1.sharedMaterial.mainTexture = _themeManager.CurrentTheme.floorBlockTexture;
+		// Puts the first theme's own texture back into the shared material of its block prefab at
+		// quit, undoing the theme change.
+		renderer1.sharedMaterial.mainTexture = _themeManager.themes[0].floorBlockTexture;
 	}
 
 	public Floor CreateFloorWithIndex(int floor_index)

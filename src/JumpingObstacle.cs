@@ -47,6 +47,7 @@ public class JumpingObstacle : MonoBehaviour, IRecyclable {
 		_body.velocity = Vector3.zero;
 
 		LeanTween.cancel (_pivot);
+		CancelInvoke ("PlayNoize");
 		_noizeScheduled = false;
 		if (onFire) {
 			onFire.SetActive(false);

@@ -70,10 +70,10 @@ public class MovedObstacle : MonoBehaviour, IRecyclable {
 		// position, reverses direction and starts a fall.
 		if (_moveRight && _body.position.x >= RightEdge + 0.01f) {
 			_moveRight = !_moveRight;
-			_body.MovePosition (new Vector2 (RightEdge, _body.position.y));
+			_body.MovePosition (new Vector3 (RightEdge, _body.position.y, _body.position.z));
 		} else if (!_moveRight && _body.position.x < LeftEdge - 0.01f) {
 			_moveRight = !_moveRight;
-			_body.MovePosition (new Vector2 (LeftEdge, _body.position.y));
+			_body.MovePosition (new Vector3 (LeftEdge, _body.position.y, _body.position.z));
 		}
 
 		if (_moveRight != moveRight) {

@@ -48,6 +48,7 @@ namespace GoogleMobileAds.Api
 			else loaded = true;
 		}
 		public bool IsLoaded() { return loaded; }
+		public void Destroy() { loaded = false; }
 		public void Show()
 		{
 			if (!loaded) return;
