@@ -58,8 +58,7 @@ public class AdManager : MonoBehaviour
 		{
 			try
 			{
-				long l = Convert.ToInt64(time);
-				_lastShowTime = DateTime.FromBinary(l);
+				_lastShowTime = DateTime.FromBinary(Convert.ToInt64(time));
 			}
 			catch (Exception)
 			{

@@ -39,9 +39,9 @@ public class CharactersScreenView : ScreenView {
                 // This rotates left skin_index - 1 times. For index 3 that is two turns, leaving
                 // skins 2, 3, 4 in the three slots.
                 for (; skin_index != 1; skin_index--) {
-                    SkinInfo info2 = _skins[0];
+                    SkinInfo first_info = _skins[0];
                     _skins.RemoveAt(0);
-                    _skins.Add(info2);
+                    _skins.Add(first_info);
                 }
 
                 break;

@@ -617,7 +617,7 @@ public class DetailsScreenView : ScreenView, Prinovio.ITableViewDataSource
         // Any table other than the friends table is treated as the global one.
         PlayerScore data = tableView == friendsLeaderboardTableView ? _friendsLeaderboardData[row] : _globalLeaderboardData[row];
 
-        PlayerScoreListItem item = (tableView.GetReusableCell("PlayerScoreListItem")) as PlayerScoreListItem;
+        PlayerScoreListItem item = tableView.GetReusableCell("PlayerScoreListItem") as PlayerScoreListItem;
 
         if (item == null)
         {

@@ -8,7 +8,6 @@ public class FrequencyOilSpawner : FrequencySpawner
 	{
 		// Random.Range with int bounds excludes the upper bound, so every oil spawner can be
 		// picked; an empty array throws here.
-		int num = Random.Range(0, oilSpawners.Length);
-		oilSpawners[num].StartFlow();
+		oilSpawners[Random.Range(0, oilSpawners.Length)].StartFlow();
 	}
 }

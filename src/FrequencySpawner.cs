@@ -79,7 +79,7 @@ public class FrequencySpawner : MonoBehaviour
 			gameObject.transform.rotation = Random.rotation;
 			Rigidbody component = gameObject.GetComponent<Rigidbody>();
 			// The Rigidbody rotation is set too, so physics does not keep the old orientation.
-			if ((bool)component)
+			if (component)
 			{
 				component.rotation = Random.rotation;
 			}

@@ -28,7 +28,7 @@ public class ObjectPool {
 			var pool = GetObjectPool (r);
 			ret = pool.PopObject (true).gameObject;
 		} else {
-			ret = (GameObject)GameObject.Instantiate (prefab);
+			ret = GameObject.Instantiate (prefab);
 		}
 		return ret;
 	}

@@ -50,7 +50,7 @@ public class ObstacleFactory : MonoBehaviour {
                 float totalChance = 0;
                 foreach (var c in prefabs)
                 {
-                    totalChance += c.chance.Evaluate((float)floorIndex);
+                    totalChance += c.chance.Evaluate(floorIndex);
                 }
 
                 // When every weight is near zero, picks uniformly instead.
@@ -69,7 +69,7 @@ public class ObstacleFactory : MonoBehaviour {
                     float currentChances = 0;
                     foreach (var c in prefabs)
                     {
-                        float current = c.chance.Evaluate((float)floorIndex);
+                        float current = c.chance.Evaluate(floorIndex);
                         // Non-positive weights are skipped, so they can never be picked.
                         if (current > 0)
                         {

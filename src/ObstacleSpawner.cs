@@ -50,7 +50,7 @@ public class ObstacleSpawner : MonoBehaviour {
         }
 
 		// The window length comes from a curve over the floor index.
-		sharedBarrelsFrequency.timeWindow = Balancer.sharedBarrelPeriods.Evaluate((float)floorIndex);
+		sharedBarrelsFrequency.timeWindow = Balancer.sharedBarrelPeriods.Evaluate(floorIndex);
 		if (sharedBarrelsFrequency.IsEmptyCurrently()) {
 			// Comparing with 1 skips the roll. Otherwise this is the chance per tick.
 			if (additionalChance == 1 || Random.value < additionalChance) {
@@ -66,7 +66,7 @@ public class ObstacleSpawner : MonoBehaviour {
 		// The integer Random.Range excludes maxBlockIndex.
 		int blockIndex = Random.Range (minBlockIndex, maxBlockIndex);
 
-		GameObject clone = ObjectPool.Create (obstaclePrefab)  as GameObject;
+		GameObject clone = ObjectPool.Create (obstaclePrefab);
 		clone.transform.position = Vector3.zero;
 		tower.AddObstacle (clone.transform, blockIndex);
 

@@ -102,7 +102,7 @@ public class OilEmitter : MonoBehaviour {
 	}
 
 	void addParticle() {
-		Transform tr = (ObjectPool.Create (prefab) as GameObject).transform;
+		Transform tr = ObjectPool.Create (prefab).transform;
 		// Parenting makes the particle fall in the emitter's local space.
 		tr.SetParent (transform);
 		tr.localPosition = new Vector3(UnityEngine.Random.Range (-emitterSize.x / 2, emitterSize.x / 2), UnityEngine.Random.Range (-emitterSize.y / 2, emitterSize.y / 2), UnityEngine.Random.Range (-emitterSize.z / 2, emitterSize.z / 2));

@@ -1036,7 +1036,7 @@ public class PlayerControl : MonoBehaviour
             EffectFactory.CreateSmallSparkEffect(other.transform.position);
             ObjectPool.Destroy(other.gameObject);
         }
-        else if (other.CompareTag(("PowerUp")))
+        else if (other.CompareTag("PowerUp"))
         {
             powerupCaught(other.gameObject);
 
@@ -1262,7 +1262,7 @@ public class PlayerControl : MonoBehaviour
         }
         else
         {
-            if (coll.gameObject.CompareTag(("TreasureChest")))
+            if (coll.gameObject.CompareTag("TreasureChest"))
             {
                 TreasureChestCaught(coll.gameObject);
                 ObjectPool.Destroy(coll.gameObject);

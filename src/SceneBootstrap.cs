@@ -26,7 +26,7 @@ public class SceneBootstrap : MonoBehaviour
 				enginePrefab.SetActive(false);
 				
 				// Spawn new engine
-				engine_go = Instantiate(enginePrefab) as GameObject;
+				engine_go = Instantiate(enginePrefab);
 				
 				// Activate prefab - restore settings
 				enginePrefab.SetActive(true);

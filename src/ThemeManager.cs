@@ -43,7 +43,7 @@ public class ThemeManager : MonoBehaviour
             }
         }
 		
-		var mr = CurrentTheme.floorBlockPrefab.GetComponentInChildren<MeshRenderer>() as MeshRenderer;
+		var mr = CurrentTheme.floorBlockPrefab.GetComponentInChildren<MeshRenderer>();
 		// This writes to the shared material, so every floor block using it changes texture.
 		mr.sharedMaterial.mainTexture = CurrentTheme.floorBlockTexture;
 	}
