@@ -10,7 +10,7 @@ public class FloorsGenerator : MonoBehaviour
 	public Transform obstaclesContainer;
 	public Transform floorsContainer;
 	public float floorHeight = 7f;
-	public int blocksCount = 6;
+	public int blocksCount = Floor.DefaultBlockCount;
 	public float blockSize = 2f;
 	public float coinsChance = 25f;
 	public float powerupChance = 2f;
@@ -191,7 +191,7 @@ public class FloorsGenerator : MonoBehaviour
 		int floorIndex = floor.index;
 		if (Balancer.FLOOR_INDEX_DEBUG_MODE) {
 			// Debug mode evaluates every curve as if the floor were 100.
-			floorIndex = 100;
+			floorIndex = Balancer.floorIndex;
 		}
 
 		// Periods come from the balancer plus 0 or 1 random extra floors.

@@ -47,7 +47,7 @@ public class FrequencySpawner : MonoBehaviour
 		int index = floor.index;
 		if (Balancer.FLOOR_INDEX_DEBUG_MODE)
 		{
-			index = 100;
+			index = Balancer.floorIndex;
 		}
 		// The curve maps floor index to window length; debug mode samples it at floor 100 while
 		// prefab choice still uses the real floor.

@@ -46,7 +46,7 @@ public class ObstacleSpawner : MonoBehaviour {
         int floorIndex = floor.index;
         if (Balancer.FLOOR_INDEX_DEBUG_MODE)
         {
-            floorIndex = 100;
+            floorIndex = Balancer.floorIndex;
         }
 
 		// The window length comes from a curve over the floor index.

@@ -194,7 +194,7 @@ public class PlayerDataManager : MonoBehaviour, IStoreListener
 	{
 		AudioListener.volume = PlayerPrefs.GetInt("muted") == 1 ? 0 : 1;
 
-		coins = 	PlayerPrefs.HasKey("coins") ? PlayerPrefs.GetInt("coins") : 0;
+		coins = 	PlayerPrefs.HasKey("coins") ? PlayerPrefs.GetInt("coins") : Consts.defaultCoinsCount;
 		foreach(var b in Engine.inst.playerDataManager.boosters)
 		{
 			b.upgradeIndex = PlayerPrefs.GetInt("booster_upgrade_" + b.name);
@@ -238,7 +238,7 @@ public class PlayerDataManager : MonoBehaviour, IStoreListener
 	
 	public void AddCoinsForRewardedVideo()
 	{
-		coins += 25;
+		coins += Consts.rewardedVideoCoinsCount;
 		Serialize();
 
 		GameObject.Find ("UIController").GetComponent<UIController>().UpdateTopMenu();

@@ -24,7 +24,7 @@ public class Tower : MonoBehaviour
 
     void Awake()
     {
-        Application.targetFrameRate = 60;
+        Application.targetFrameRate = Consts.FrameRate;
 
         // The pool is static, so entries left over from an earlier scene load are dropped before
         // any floor is built.

@@ -165,7 +165,7 @@ public class UIController : MonoBehaviour {
         _countdownInitiated = true;
         // Shows 2, 1, 0, one second apart, and resumes on 0. That is three ticks and about 2 s in
         // all.
-        _countdown = 2;
+        _countdown = Consts.DefaultPauseCountdown;
         resumePanel.transform.FindChild("ResumeButton").gameObject.SetActive(false);
         CountdownUpdate();
     }
