@@ -107,10 +107,10 @@ public class FloorsGenerator : MonoBehaviour
 
 	void OnApplicationQuit()
 	{
-		var renderer1 = _themeManager.themes[0].floorBlockPrefab.GetComponentInChildren<MeshRenderer>();
+		var blockRenderer = _themeManager.themes[0].floorBlockPrefab.GetComponentInChildren<MeshRenderer>();
 		// Puts the first theme's own texture back into the shared material of its block prefab at
 		// quit, undoing the theme change.
-		renderer1.sharedMaterial.mainTexture = _themeManager.themes[0].floorBlockTexture;
+		blockRenderer.sharedMaterial.mainTexture = _themeManager.themes[0].floorBlockTexture;
 	}
 
 	public Floor CreateFloorWithIndex(int floor_index)
@@ -229,12 +229,12 @@ public class FloorsGenerator : MonoBehaviour
 				// in the center
 				offset = (width - blockSize) / 2f;
 			}
-			float offset2 = 1.5f; // an edge outside of the floor
+			float edgeOffset = 1.5f; // an edge outside of the floor
 			// The chaser enters from the side opposite the stairs and moves toward them.
 			if (floor.stairsX > 0f) {
 				// starts on the left
 				offset *= -1;
-				offset2 *= -1;
+				edgeOffset *= -1;
 				position.x = positionX - blockSize;
 				chaser.GetComponent<MovedObstacle>().moveRight = true;
 			} else {
@@ -251,7 +251,7 @@ public class FloorsGenerator : MonoBehaviour
 			block.parent = platform.transform;
 			block.localPosition = Vector3.right * (position.x + blockSize * (floor.stairsX > 0f ? -1 : 1));
 			block.GetComponent<FloorBlock>().index = floor.stairsX > 0f ? -2 : blocksCount + 1;
-			position.x += offset + offset2;
+			position.x += offset + edgeOffset;
 			chaser.localPosition = position;
 		}
 

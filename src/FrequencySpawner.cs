@@ -77,11 +77,11 @@ public class FrequencySpawner : MonoBehaviour
 		if (randomRotation)
 		{
 			gameObject.transform.rotation = Random.rotation;
-			Rigidbody component = gameObject.GetComponent<Rigidbody>();
+			Rigidbody body = gameObject.GetComponent<Rigidbody>();
 			// The Rigidbody rotation is set too, so physics does not keep the old orientation.
-			if (component)
+			if (body)
 			{
-				component.rotation = Random.rotation;
+				body.rotation = Random.rotation;
 			}
 		}
 	}
